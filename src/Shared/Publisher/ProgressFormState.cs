@@ -1,0 +1,10 @@
+namespace IXREFEN.ALRAVIA.Shared.Publisher
+{
+    public enum ProgressFormState
+    { 
+        Update,
+        Close,
+        Cancel,
+        Notify
+    };
+}

@@ -1,0 +1,122 @@
+using System;
+using System.Timers;
+using log4net;
+
+using IXREFEN.ALRAVIA.Shared;
+
+namespace IXREFEN.ALRAVIA
+{
+	/// <summary>
+	/// Class which implements a timer that launches the synchronization process
+	/// periodically (it fires every 15 min.)
+	/// Using System.Timers instead of System.Windows.Forms because of a problem with C++ DLL 
+	/// importing.
+	/// </summary>
+	public class SyncTimer
+	{
+		private static readonly ILog log = Connect.logAddin;
+		private Timer syncTimer;
+		private Addin hhc;
+
+		public SyncTimer()
+		{
+			// Timer fires every 15 mins
+			double interval = 900000;		// 15 minutes = 900 000 miliseconds.
+			syncTimer = new Timer(interval);
+			syncTimer.Elapsed +=new ElapsedEventHandler(timer_Elapsed);
+			hhc = Connect.HHCAddin;
+		}
+
+		~SyncTimer()
+		{
+			syncTimer.Dispose();
+			syncTimer = null;
+		}
+
+		public void startSyncTimer()
+		{
+			syncTimer.Start();
+			log.Debug("\tTimer started ");
+		}
+
+		public void stopSyncTimer()
+		{
+			syncTimer.Stop();
+			log.Debug("\tTimer stopped ");
+		}
+
+		/// <summary>
+		/// If synchronization is switched on, runs it when it is scheduled;
+		/// otherwise the timer is not needed so it is stopped.
+		/// </summary>
+		private void timer_Elapsed(object sender, ElapsedEventArgs ea)
+		{
+			log.Debug("\tTimer fired ");
+			try
+			{
+				if(hhc.AddinSettings.SyncON)
+				{
+					try
+					{
+						syncTimer.Enabled = false;
+
+						if(isSyncScheduled(DateTime.Now))
+						{
+							hhc.syncNOW();
+						}
+					}
+					finally
+					{
+						syncTimer.Enabled = true;
+					}
+				}
+				else
+				{
+					stopSyncTimer();
+				}
+			}
+			catch(Exception e)
+			{
+				log.Debug("Timer-elapsed error: " + e.Message);
+			}
+		}
+
+		/// <summary>
+		/// This method checks if the synchronization is scheduled.
+		/// The interval is taken from the schedule for the current time slot
+		/// (weekday morning, weekday evening or weekend); the synchronization is due
+		/// when the interval is positive and at least that many minutes have
+		/// passed since the last sync.
+		/// </summary>
+		/// <returns>boolean</returns>
+		private bool isSyncScheduled(DateTime currentTime) 
+		{
+			bool isScheduled = false;
+			int currentSchedule = Util.checkSyncSchedule(DateTime.Now);
+			DateTime lastSync = hhc.AddinSettings.LastTimeSync;
+
+			int scheduleInterval;
+			if (currentSchedule == 0) 
+			{
+				scheduleInterval = hhc.AddinSettings.ConfigData.SyncSchedule.WeekdayMorn;
+			} 
+			else if (currentSchedule == 1) 
+			{
+				scheduleInterval = hhc.AddinSettings.ConfigData.SyncSchedule.WeekdayEve;
+			} 
+			else 
+			{
+				scheduleInterval = hhc.AddinSettings.ConfigData.SyncSchedule.Weekend;
+			}
+
+			System.TimeSpan diff1 = currentTime - lastSync;    // difference between current time and last sync
+			if (scheduleInterval > 0 && diff1.TotalMinutes >= scheduleInterval) 
+			{
+				isScheduled = true;
+			}
+
+			return isScheduled;
+
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace IXREFEN.ALRAVIA.WinUI.BaseForms
+{
+    public enum WizardFormMode
+    {
+        Wizard,
+        Dialog
+    }
+}

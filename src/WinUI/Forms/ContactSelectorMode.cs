@@ -1,0 +1,11 @@
+namespace IXREFEN.ALRAVIA.WinUI.Forms
+{
+    internal enum ContactSelectorMode
+    { 
+        None,
+        SelectAll,
+        DeselectAll,
+        SelectHighlighted,
+        DeselectHighlighted
+    };
+}

@@ -1,0 +1,8 @@
+namespace IXREFEN.ALRAVIA.WinUI.Forms
+{
+    public enum LayoutType
+    {
+        OneLabel,
+        TwoLabels
+    }
+}
