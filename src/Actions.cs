@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using log4net;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 using IXREFEN.ALRAVIA.Shared;
 using IXREFEN.ALRAVIA.WinUI.Forms;
 using IXREFEN.ALRAVIA.Controllers;

@@ -110,7 +110,7 @@ namespace IXREFEN.ALRAVIA
         // Flag to indicate uninit method is running
         private bool isHHCUninitRun = false;
 
-		public event IXREFEN.ALRAVIA.Shared.OnSyncEndedEventHandler OnSyncEndedEvent;
+		public event IXREFEN.ALRAVIA.OnSyncEndedEventHandler OnSyncEndedEvent;
 
 		// Event PendingConfigurationSaved from ConfigurationForm
 		public event IXREFEN.ALRAVIA.WinUI.Forms.SettingsForm.DelegateConfigurationUpdated ConfigurationUpdated;

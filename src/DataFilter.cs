@@ -102,8 +102,7 @@ namespace IXREFEN.ALRAVIA {
             HHCMAPIFolder hhcMFolder = new HHCMAPIFolder();
             HHCOutlookContact ocContact = null;
 
-            System.Type typ = System.Type.GetTypeFromProgID("IXREFENRedemption.J2XMAPITable");
-            MAPITable mapiTable = (MAPITable)Activator.CreateInstance(typ);
+            MAPITable mapiTable = (MAPITable)Microsoft.VisualBasic.Interaction.CreateObject("IXREFENRedemption.J2XMAPITable");
 
             object[] mapiRow;
             object[] columns = null;
@@ -177,8 +176,7 @@ namespace IXREFEN.ALRAVIA {
 
             HHCMAPIFolder hhcMFolder = new HHCMAPIFolder();
 
-            System.Type typ = System.Type.GetTypeFromProgID("IXREFENRedemption.J2XMAPITable");
-            MAPITable mapiTable = (MAPITable)Activator.CreateInstance(typ);
+            MAPITable mapiTable = (MAPITable)Microsoft.VisualBasic.Interaction.CreateObject("IXREFENRedemption.J2XMAPITable");
 
             ArrayList folderListArray = new ArrayList();
             String sDefaultMessageClass = dfCI.DefaultMessageClass;
@@ -237,8 +235,7 @@ namespace IXREFEN.ALRAVIA {
 
                 hhoOLFolder = new HHCMAPIFolder();
                 
-                System.Type typ = System.Type.GetTypeFromProgID("IXREFENRedemption.J2XMAPITable");
-                mapiTable = (MAPITable)Activator.CreateInstance(typ);
+                mapiTable = (MAPITable)Microsoft.VisualBasic.Interaction.CreateObject("IXREFENRedemption.J2XMAPITable");
                 double totalItems = 0F;
 
                 if (syncMode == Shared.SyncMode.reviewData) {
@@ -308,7 +305,7 @@ namespace IXREFEN.ALRAVIA {
                                     hhoOutlookItem = HHCOutlookItem.getHHOItem(entryID, syncFolderStoreID);
 
                                     if (hhoOutlookItem.ItemType == Outlook.OlItemType.olAppointmentItem) {
-                                        int recexceptiont = ((HHCOutlookAppointment)hhoOutlookItem).RecExceptions.Count;
+                                        int recexceptiont = HHCOutlookAppointment.RecExceptions.Count;
                                     }
 
                                     if (! isSyncAllData && hhoOutlookItem.ItemType == Outlook.OlItemType.olContactItem) {

@@ -50,8 +50,7 @@ namespace IXREFEN.ALRAVIA
                 m_exceptionsList = null;
                 isLogDebug = log.IsDebugEnabled;
                 isLogWarn = log.IsWarnEnabled;
-                Type t = Type.GetTypeFromProgID("IXREFENRedemption.J2XMAPIUtils");
-                rdmUtils = (Redemption.MAPIUtils)Activator.CreateInstance(t);
+                rdmUtils = (Redemption.MAPIUtils)Microsoft.VisualBasic.Interaction.CreateObject("IXREFENRedemption.J2XMAPIUtils");
             }
             catch (Exception ex)
             {
@@ -126,7 +125,7 @@ namespace IXREFEN.ALRAVIA
                     log.Debug(String.Format("\topen xtw writer - syncMode:{0} itemsNo:{1}", syncMode, numItemsToSync));
                     xtw = hhcXmlTextWriter(UpdateXmlFile);
                     string flush = "False";
-                    if (syncMode != SyncMode.chunkSync)
+                    if (syncMode != SyncMode.syncNow)
                     {
                         flush = "True";
                     }

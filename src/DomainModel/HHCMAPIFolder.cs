@@ -15,7 +15,7 @@ using System.Collections;
 using Microsoft.Office.Interop.Outlook;
 using log4net;
 using IXREFEN.ALRAVIA.Shared;
-using IXREFEN.ALRAVIA.Connect;
+using static IXREFEN.ALRAVIA.Connect;
 
 namespace IXREFEN.ALRAVIA.DomainModel
 {
@@ -349,7 +349,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
         /// <summary>
         /// The logger implementation
         /// </summary>
-        protected static readonly ILog log = Connect.Connect.logAddin;
+        protected static readonly ILog log = Connect.logAddin;
         #endregion members
     }
 }

@@ -57,8 +57,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 			{
 				if (m_safeAppointment == null)
 				{
-					Type safeType = Type.GetTypeFromProgID("IXREFENRedemption.IXREFENSafeAppointmentItem");
-					m_safeAppointment = (SafeAppointmentItem)Activator.CreateInstance(safeType);
+					m_safeAppointment = (SafeAppointmentItem)Microsoft.VisualBasic.Interaction.CreateObject("IXREFENRedemption.IXREFENSafeAppointmentItem");
 					m_safeAppointment.Item = m_olAppointment;
 				}
 				return m_safeAppointment;

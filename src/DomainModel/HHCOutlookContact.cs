@@ -83,8 +83,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 		  {
 		   if(m_safeContact == null)
 		   {
-			Type safeContactType = Type.GetTypeFromProgID("IXREFENRedemption.IXREFENSafeContactItem");
-			m_safeContact = (SafeContactItem) Activator.CreateInstance (safeContactType);
+			m_safeContact = (SafeContactItem) Microsoft.VisualBasic.Interaction.CreateObject("IXREFENRedemption.IXREFENSafeContactItem");
 			m_safeContact.Item = m_olContact;
 		   }
 		   return m_safeContact;

@@ -37,8 +37,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 			{
 				if (m_safeTask == null)
 				{
-					Type typSafeItem = Type.GetTypeFromProgID("IXREFENRedemption.IXREFENSafeTaskItem");
-					m_safeTask = (SafeTaskItem) Activator.CreateInstance(typSafeItem);
+					m_safeTask = (SafeTaskItem) Microsoft.VisualBasic.Interaction.CreateObject("IXREFENRedemption.IXREFENSafeTaskItem");
 					m_safeTask.Item = m_olTask;
 				}
 

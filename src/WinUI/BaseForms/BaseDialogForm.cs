@@ -10,7 +10,6 @@ using System.Windows.Forms;
 
 using IXREFEN.ALRAVIA.CommandManagement;
 using IXREFEN.ALRAVIA.Shared;
-using Connect.HHCAddin;
 
 
 #endregion
@@ -25,6 +24,11 @@ namespace IXREFEN.ALRAVIA.WinUI.BaseForms {
         private CommandManager m_cmdMgr;
         
         #endregion
+
+        /// <summary>
+        /// Handler of the add-in's ConfigurationUpdated event (Addin.ConfigurationUpdated)
+        /// </summary>
+        public delegate void DelegateConfigurationUpdated(object sender, IXREFEN.ALRAVIA.Controllers.ControllerDataUpdatedArgs e);
 
         #region Constructor and Destructor
         
@@ -147,7 +151,7 @@ namespace IXREFEN.ALRAVIA.WinUI.BaseForms {
             } else {
                 if (IsFormDirty && !DialogAbortConfirmed()) {
                     // Restore setings from application.
-                    AddinSettings.LoadAppSettings();
+                    Connect.HHCAddin.AddinSettings.LoadAppSettings();
                     e.Cancel = true;
                 }
             }

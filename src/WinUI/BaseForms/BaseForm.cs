@@ -8,10 +8,6 @@ using System.Windows.Forms;
 using System.Resources;
 
 using IXREFEN.ALRAVIA.Shared;
-using IXREFEN.ALRAVIA.WinUI.Properties;
-using IXREFEN.ALRAVIA.Model;
-using IXREFEN.ALRAVIA.WinUI.Dialogs;
-using IXREFEN.ALRAVIA.WinUI.Controls;
 
 
 namespace IXREFEN.ALRAVIA.WinUI.BaseForms

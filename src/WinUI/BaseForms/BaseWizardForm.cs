@@ -14,9 +14,6 @@ using System.Data;
 using System.Windows.Forms;
 
 using IXREFEN.ALRAVIA.Shared;
-using IXREFEN.ALRAVIA.WinUI.Controls;
-using IXREFEN.ALRAVIA.WinUI.Controls.Data;
-using IXREFEN.ALRAVIA.WinUI.Dialogs;
 using IXREFEN.ALRAVIA.Controllers;
 
 

@@ -370,8 +370,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
 				HHCOutlookContact hhoContact = null;
 				HHCMAPIFolder f = new HHCMAPIFolder();
 				
-				System.Type IXREFENMapiTableType = System.Type.GetTypeFromProgID("IXREFENRedemption.J2XMAPITable");
-				mapiTable = (Redemption.MAPITable)Activator.CreateInstance(IXREFENMapiTableType);
+				mapiTable = (Redemption.MAPITable)Microsoft.VisualBasic.Interaction.CreateObject("IXREFENRedemption.J2XMAPITable");
 				
 				ArrayList subFolders = new ArrayList();
 				HHCMAPIFolder.getHHOSubFoldersList(rootContactFolder, "IPM.Contact", subFolders);

@@ -413,7 +413,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 		{
 			try
 			{
-				Connect hhcAddin = Connect.HHCAddin;
+				Addin hhcAddin = Connect.HHCAddin;
 			
 				//Contacts
 				displayContactsDetails(dfResult);

@@ -21,10 +21,7 @@ using log4net.Layout;
 using IXREFEN.ALRAVIA.WinUI.BaseForms;
 using IXREFEN.ALRAVIA.WinUI.Forms;
 using IXREFEN.ALRAVIA.Controllers;
-using IXREFEN.ALRAVIA.DTOs;
 using IXREFEN.ALRAVIA;
-using IXREFEN.ALRAVIA.WinUI.Utilities;
-using IXREFEN.ALRAVIA.Wrapper;
 
 namespace IXREFEN.ALRAVIA.WinUI.Forms
 {

@@ -15,6 +15,7 @@ using IXREFEN.ALRAVIA.Shared;
 using IXREFEN.ALRAVIA.Shared.Exceptions;
 using IXREFEN.ALRAVIA.WinUI.BaseForms;
 using Microsoft.Office.Interop.Outlook;
+using Exception = System.Exception;
 
 namespace IXREFEN.ALRAVIA.WinUI.Forms
 {

@@ -8,7 +8,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using IXREFEN.ALRAVIA;
-using IXREFEN.ALRAVIA.BLL;
 using IXREFEN.ALRAVIA.Shared;
 using log4net;
 

@@ -402,7 +402,6 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 		{
 			try
 			{
-				System.Collections.Generic.List<IXREFEN.ALRAVIA.Shared.Schedule> collection = this.addinSettings.SyncSchedulesList;
                 int scheduleIndex = IXREFEN.ALRAVIA.Shared.Util.checkSyncSchedule(DateTime.Now);
 
                 if (scheduleIndex == 0)

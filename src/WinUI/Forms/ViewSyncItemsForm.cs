@@ -228,8 +228,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
                 HHCOutlookAppointment hhoAppointment = null;
                 HHCMAPIFolder MAPIFolder = new HHCMAPIFolder();
                 
-                Type t = Type.GetTypeFromProgID("IXREFENRedemption.J2XMAPITable");
-                mTable = (MAPITable)Activator.CreateInstance(t);
+                mTable = (MAPITable)Microsoft.VisualBasic.Interaction.CreateObject("IXREFENRedemption.J2XMAPITable");
 
                 ArrayList arrFolders = new ArrayList();
                 HHCMAPIFolder.getHHOSubFoldersList(rootFolder, "IPM.Appointment", arrFolders);
@@ -316,8 +315,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
                 HHCOutlookTask hhoTask = null;
                 HHCMAPIFolder MAPIFolder = new HHCMAPIFolder();
                 
-                Type t = Type.GetTypeFromProgID("IXREFENRedemption.J2XMAPITable");
-                mTable = (MAPITable)Activator.CreateInstance(t);
+                mTable = (MAPITable)Microsoft.VisualBasic.Interaction.CreateObject("IXREFENRedemption.J2XMAPITable");
 
                 ArrayList arrFolders = new ArrayList();
                 HHCMAPIFolder.getHHOSubFoldersList(rootFolder, "IPM.Task", arrFolders);

@@ -1,0 +1,150 @@
+/*
+ * A DataGrid check box column whose cells are painted with the brushes a SetCellFormat handler
+ * chooses per cell, and which raises BoolValueChanged when the user toggles the check box of the
+ * cell being edited, by mouse or with the space bar. The grid toggles the box itself (while the
+ * cell is edited, on mouse down or space); the column watches the grid's mouse and key events to
+ * tell when that happened and raises the event once the toggle is done.
+ */
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace IXREFEN.ALRAVIA.WinUI.Forms
+{
+    /// <summary>
+    /// Check box column with per-cell formatting and a toggle event.
+    /// </summary>
+    public class FormattableBooleanColumn : DataGridBoolColumn
+    {
+        /// <summary>
+        /// Raised before each cell of the column is painted.
+        /// </summary>
+        public event FormatCellEventHandler SetCellFormat;
+
+        /// <summary>
+        /// Raised after the user toggled the check box of the edited cell; the new value is not
+        /// committed to the data source yet.
+        /// </summary>
+        public event BoolValueChangedEventHandler BoolValueChanged;
+
+        private DataGrid m_grid;
+        private int m_editRow = -1;
+        private int m_mouseDownRow = -1;
+
+        protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum,
+            Brush backBrush, Brush foreBrush, bool alignToRight)
+        {
+            DataGridFormatCellEventArgs e = new DataGridFormatCellEventArgs(rowNum, ColumnIndex,
+                this.DataGridTableStyle.DataGrid.Font, backBrush, foreBrush);
+            if (SetCellFormat != null)
+            {
+                SetCellFormat(this, e);
+            }
+
+            base.Paint(g, bounds, source, rowNum, e.BackBrush, e.ForeBrush, alignToRight);
+        }
+
+        protected override void Edit(CurrencyManager source, int rowNum, Rectangle bounds, bool readOnly,
+            string displayText, bool cellIsVisible)
+        {
+            base.Edit(source, rowNum, bounds, readOnly, displayText, cellIsVisible);
+            m_editRow = rowNum;
+            AttachGrid(this.DataGridTableStyle.DataGrid);
+        }
+
+        protected override bool Commit(CurrencyManager dataSource, int rowNum)
+        {
+            m_editRow = -1;
+            return base.Commit(dataSource, rowNum);
+        }
+
+        protected override void Abort(int rowNum)
+        {
+            m_editRow = -1;
+            base.Abort(rowNum);
+        }
+
+        #region Private Methods
+
+        private int ColumnIndex
+        {
+            get { return this.DataGridTableStyle.GridColumnStyles.IndexOf(this); }
+        }
+
+        private void AttachGrid(DataGrid grid)
+        {
+            if (grid == m_grid)
+            {
+                return;
+            }
+            if (m_grid != null)
+            {
+                m_grid.MouseDown -= new MouseEventHandler(OnGrid_MouseDown);
+                m_grid.MouseUp -= new MouseEventHandler(OnGrid_MouseUp);
+                m_grid.KeyUp -= new KeyEventHandler(OnGrid_KeyUp);
+            }
+            m_grid = grid;
+            if (m_grid != null)
+            {
+                m_grid.MouseDown += new MouseEventHandler(OnGrid_MouseDown);
+                m_grid.MouseUp += new MouseEventHandler(OnGrid_MouseUp);
+                m_grid.KeyUp += new KeyEventHandler(OnGrid_KeyUp);
+            }
+        }
+
+        /// <summary>
+        /// Row of this column's cell under the point, or -1.
+        /// </summary>
+        private int HitRow(int x, int y)
+        {
+            DataGrid.HitTestInfo hit = m_grid.HitTest(x, y);
+            if (hit.Type == DataGrid.HitTestType.Cell && hit.Column == ColumnIndex)
+            {
+                return hit.Row;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// A press on the cell already being edited toggles it; a press on another cell only
+        /// moves the edit there.
+        /// </summary>
+        private void OnGrid_MouseDown(object sender, MouseEventArgs e)
+        {
+            m_mouseDownRow = -1;
+            if (e.Button == MouseButtons.Left && !ReadOnly && m_editRow != -1 && HitRow(e.X, e.Y) == m_editRow)
+            {
+                m_mouseDownRow = m_editRow;
+            }
+        }
+
+        private void OnGrid_MouseUp(object sender, MouseEventArgs e)
+        {
+            int row = m_mouseDownRow;
+            m_mouseDownRow = -1;
+            if (row != -1 && HitRow(e.X, e.Y) == row)
+            {
+                OnBoolValueChanged(row);
+            }
+        }
+
+        private void OnGrid_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode == Keys.Space && !ReadOnly && m_editRow != -1 &&
+                m_grid.CurrentCell.RowNumber == m_editRow && m_grid.CurrentCell.ColumnNumber == ColumnIndex)
+            {
+                OnBoolValueChanged(m_editRow);
+            }
+        }
+
+        private void OnBoolValueChanged(int row)
+        {
+            if (BoolValueChanged != null)
+            {
+                BoolValueChanged(this, new BoolValueChangedEventArgs(row));
+            }
+        }
+
+        #endregion Private Methods
+    }
+}
