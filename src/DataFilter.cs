@@ -483,6 +483,8 @@ namespace IXREFEN.ALRAVIA {
         }
 
         public void rollbackSyncLog() {
+            // after commitSyncLog (or when the connection never opened) there is nothing to roll back
+            if (syncTransaction == null || conSyncLog == null) return;
             try {
                 if( syncTransaction.Connection.State != ConnectionState.Closed) {
                     syncTransaction.Rollback();

@@ -127,11 +127,7 @@ namespace IXREFEN.ALRAVIA
                     respStreamReader = new StreamReader(respStream, 
                         System.Text.Encoding.GetEncoding("utf-8"));
                     respStreamWriter = new StreamWriter(returnXmlFile);
-                    string line;
-                    while ((line = respStreamReader.ReadLine()) != null)
-                    {
-                        respStreamWriter.Write(line);
-                    }
+                    respStreamWriter.Write(respStreamReader.ReadToEnd());
 
                     respStreamWriter.Close();
                     respStreamReader.Close();

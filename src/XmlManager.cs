@@ -569,10 +569,10 @@ namespace IXREFEN.ALRAVIA
                     for (int i = 0; i < ExceptionsList.Count; i++)
                     {
                         DTOUpdateInfo dto = (DTOUpdateInfo)this.ExceptionsList[i];
-                        //if Itemtype change, method will exit
+                        //items of the other type are written by the other call
                         if (dto.ItemType != itm)
                         {
-                            break;
+                            continue;
                         }
 
                         XmlNode appRoot = null;
@@ -898,6 +898,7 @@ namespace IXREFEN.ALRAVIA
                 for (int i = 0; i < itemNodes.Count; i++)
                 {
                     tmpItemNode = itemNodes[i];
+                    updateType = entryID = entryIdBBID = null;
                     try
                     {
                         tmpAttrCollection = tmpItemNode.Attributes;

@@ -280,15 +280,7 @@ namespace HHCServer
 
             Array.Sort(files, StringComparer.Ordinal);
             string file = files[0];
-            try
-            {
-                doc.Load(file);
-            }
-            catch (XmlException ex)
-            {
-                throw new InvalidDataException("outbox/" + Path.GetFileName(file) + " is not well-formed: " + ex.Message);
-            }
-            byte[] body = serialize(doc);
+            byte[] body = File.ReadAllBytes(file);
 
             string sent = Path.Combine(userDir(account.User, "sent"), Path.GetFileName(file));
             if (File.Exists(sent))
@@ -300,29 +292,9 @@ namespace HHCServer
             return body;
         }
 
-        /// <summary>
-        /// UTF-8 on one line: the client joins the lines it reads, so line breaks in values go as
-        /// character references (the writer does that for carriage returns and attributes alone).
-        /// </summary>
         private static byte[] serialize(XmlDocument doc)
         {
-            if (doc.FirstChild is XmlDeclaration)
-            {
-                doc.RemoveChild(doc.FirstChild);
-            }
-            XmlWriterSettings settings = new XmlWriterSettings();
-            settings.Encoding = Utf8;
-            settings.Indent = false;
-            settings.NewLineHandling = NewLineHandling.Entitize;
-
-            using (MemoryStream stream = new MemoryStream())
-            {
-                using (XmlWriter writer = XmlWriter.Create(stream, settings))
-                {
-                    doc.Save(writer);
-                }
-                return Utf8.GetBytes(Utf8.GetString(stream.ToArray()).Replace("\n", "&#xA;"));
-            }
+            return Utf8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?>" + doc.OuterXml);
         }
 
         /// <summary>

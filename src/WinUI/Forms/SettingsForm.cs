@@ -1488,7 +1488,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
             DataGridComboBoxColumn colOutlookName = new DataGridComboBoxColumn(this);
             colOutlookName.MappingName = "OutlookName";
             colOutlookName.HeaderText = Constants.MAPPING_OUTLOOK_NAME;
-            colOutlookName.Width = 160;
+            colOutlookName.Width = 150;
 
             DataGridTextBoxColumn colUserName = new DataGridTextBoxColumn();
             colUserName.MappingName = "UserDefinedName";
@@ -1498,7 +1498,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
             DataGridTextBoxColumn colOutlookData = new DataGridTextBoxColumn();
             colOutlookData.MappingName = "OutlookData";
             colOutlookData.HeaderText = Constants.MAPPING_OUTLOOK_DATA;
-            colOutlookData.Width = 130;
+            colOutlookData.Width = 120;
             colOutlookData.ReadOnly = true;
 
             ts.GridColumnStyles.AddRange(new DataGridColumnStyle[] { colHHName, colOutlookName, colUserName, colOutlookData });
