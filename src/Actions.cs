@@ -148,6 +148,7 @@ namespace IXREFEN.ALRAVIA {
             }
 
             hhc.AddinSettings.SaveAppSettings();
+            hhc.initHHC(hhc.AddinSettings.SyncON);
         }
 
 
