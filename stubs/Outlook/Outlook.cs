@@ -150,14 +150,14 @@ namespace Microsoft.Office.Interop.Outlook
         public object GetItemFromID(string EntryIDItem, object EntryIDStore = null)
         {
             string storeID = EntryIDStore as string;
+            if (storeID != null && !HasStore(storeID))
+            {
+                storeID = null; // an unknown store: look in all
+            }
             if (EntryIDItem != null && EntryIDItem.Length > 0)
             {
                 foreach (MAPIFolder store in m_stores)
                 {
-                    if (storeID != null && storeID.Length > 0 && !HasStore(storeID))
-                    {
-                        storeID = null;
-                    }
                     if (storeID != null && storeID.Length > 0 && !string.Equals(store.StoreID, storeID, StringComparison.OrdinalIgnoreCase))
                     {
                         continue;
@@ -828,8 +828,9 @@ namespace Microsoft.Office.Interop.Outlook
         {
             get
             {
+                // the next full hour, as a new appointment in Outlook
                 DateTime now = DateTime.Now;
-                return now.Date.AddHours(now.Minute < 30 ? now.Hour + 1 : now.Hour + 1).AddMinutes(0);
+                return now.Date.AddHours(now.Hour + 1);
             }
         }
 

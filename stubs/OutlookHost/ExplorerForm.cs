@@ -24,6 +24,9 @@ namespace OutlookHost
         private volatile bool m_barsDirty = true;
         private string m_signature = "";
 
+        /// <summary>Raised once, when the window first shows (the host completes its start-up then)</summary>
+        public event EventHandler StartupComplete;
+
         public ExplorerForm(OutlookApplication application, Explorer explorer, string mailboxPath, string addinStatus)
         {
             m_application = application;
@@ -34,7 +37,6 @@ namespace OutlookHost
 
             SplitContainer split = new SplitContainer();
             split.Dock = DockStyle.Fill;
-            split.SplitterDistance = 240;
             m_folderTree.Dock = DockStyle.Fill;
             m_folderTree.HideSelection = false;
             m_folderTree.AfterSelect += delegate { FillItems(); };
@@ -72,9 +74,21 @@ namespace OutlookHost
             m_timer.Tick += delegate { OnTick(); };
             Load += delegate
             {
+                split.SplitterDistance = 260;
                 RebuildBars();
                 RefreshView(true);
                 m_timer.Start();
+            };
+            Shown += delegate
+            {
+                if (StartupComplete != null)
+                {
+                    StartupComplete(this, EventArgs.Empty);
+                }
+                if (Program.CloseRequested)
+                {
+                    BeginInvoke((MethodInvoker)Close);
+                }
             };
         }
 

@@ -4,11 +4,13 @@
 //
 // Usage: OutlookHost.exe <mailbox.xml> [<ALRAVIA.dll>] [--close-after <seconds>]
 //   the add-in defaults to ../../../../../src/bin/Debug/net48/ALRAVIA.dll next to the exe (the repo's build);
-//   --close-after closes the explorer window after that many seconds, as a user would.
+//   --close-after closes the open windows after that many seconds (dialogs first, one a second, then the
+//   explorer), as a user would.
 using System;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Extensibility;
 using Microsoft.Office.Interop.Outlook;
 
@@ -17,6 +19,9 @@ namespace OutlookHost
     public static class Program
     {
         public const string AddinProgId = "IXREFEN.ALRAVIA.Connect";
+
+        /// <summary>Set by --close-after when its time has come: the explorer closes as soon as it shows</summary>
+        internal static bool CloseRequested;
 
         [STAThread]
         public static int Main(string[] args)
@@ -59,12 +64,13 @@ namespace OutlookHost
             System.Windows.Forms.Application.EnableVisualStyles();
             IDTExtensibility2 addin = LoadAddin(addinPath);
             Array custom = new object[0];
+            bool connected = false;
             if (addin != null)
             {
                 try
                 {
                     addin.OnConnection(application, ext_ConnectMode.ext_cm_Startup, null, ref custom);
-                    addin.OnStartupComplete(ref custom);
+                    connected = true;
                     Log("add-in connected");
                 }
                 catch (System.Exception ex)
@@ -75,12 +81,25 @@ namespace OutlookHost
 
             ExplorerForm form = new ExplorerForm(application, explorer, mailboxPath,
                 addin != null ? "add-in: " + addinPath : "no add-in (" + addinPath + " not loaded)");
+            // Outlook completes its start-up with the explorer window on screen
+            form.StartupComplete += delegate
+            {
+                if (connected)
+                {
+                    try
+                    {
+                        addin.OnStartupComplete(ref custom);
+                        Log("add-in start-up complete");
+                    }
+                    catch (System.Exception ex)
+                    {
+                        Log("add-in start-up failed: " + ex);
+                    }
+                }
+            };
             if (closeAfter > 0)
             {
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-                timer.Interval = closeAfter * 1000;
-                timer.Tick += delegate { timer.Stop(); form.Close(); };
-                timer.Start();
+                StartCloseTimer(closeAfter);
             }
             System.Windows.Forms.Application.Run(form);
 
@@ -106,6 +125,42 @@ namespace OutlookHost
             return 0;
         }
 
+        /// <summary>
+        /// --close-after: from then on, once a second, closes the topmost open window as a user would,
+        /// answering a message box with its default button; the explorer closes last.
+        /// </summary>
+        private static void StartCloseTimer(int seconds)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Interval = seconds * 1000;
+            timer.Tick += delegate
+            {
+                timer.Interval = 1000;
+                CloseRequested = true;
+                System.Windows.Forms.FormCollection open = System.Windows.Forms.Application.OpenForms;
+                for (int i = open.Count - 1; i >= 0; i--)
+                {
+                    System.Windows.Forms.Form window = open[i];
+                    if (!window.Visible)
+                    {
+                        continue;
+                    }
+                    Log("closing window: " + window.Text);
+                    // posted, so that a prompt the closing raises does not block this timer
+                    if (window.GetType().Name.Contains("MessageBox") && window.AcceptButton != null)
+                    {
+                        window.BeginInvoke((System.Windows.Forms.MethodInvoker)window.AcceptButton.PerformClick);
+                    }
+                    else
+                    {
+                        window.BeginInvoke((System.Windows.Forms.MethodInvoker)window.Close);
+                    }
+                    break;
+                }
+            };
+            timer.Start();
+        }
+
         /// <summary>The folder the explorer opens on: the contacts, else the first store</summary>
         private static MAPIFolder StartFolder(Application application)
         {
@@ -129,8 +184,26 @@ namespace OutlookHost
             }
             try
             {
-                Assembly.LoadFrom(addinPath);
-                object addin = Microsoft.VisualBasic.Interaction.CreateObject(AddinProgId, "");
+                // the add-in's own dependencies come from its folder, whatever version they ask for
+                // (the add-in's binding redirects, in its .dll.config, do not reach the host)
+                string addinDir = Path.GetDirectoryName(addinPath);
+                AppDomain.CurrentDomain.AssemblyResolve += delegate (object sender, ResolveEventArgs e)
+                {
+                    string file = Path.Combine(addinDir, new AssemblyName(e.Name).Name + ".dll");
+                    return File.Exists(file) ? Assembly.LoadFrom(file) : null;
+                };
+                Assembly assembly = Assembly.LoadFrom(addinPath);
+                object addin;
+                try
+                {
+                    addin = Microsoft.VisualBasic.Interaction.CreateObject(AddinProgId, "");
+                }
+                catch (System.Exception)
+                {
+                    // Mono's CreateObject looks for the [ProgId] class only in the host's folder:
+                    // look in the add-in's assembly the same way
+                    addin = CreateByProgId(assembly, AddinProgId);
+                }
                 Log("add-in loaded: " + addinPath);
                 return (IDTExtensibility2)addin;
             }
@@ -139,6 +212,21 @@ namespace OutlookHost
                 Log("add-in not loaded: " + ex);
                 return null;
             }
+        }
+
+        private static object CreateByProgId(Assembly assembly, string progId)
+        {
+            foreach (Type type in assembly.GetTypes())
+            {
+                foreach (ProgIdAttribute attribute in type.GetCustomAttributes(typeof(ProgIdAttribute), false))
+                {
+                    if (attribute.Value == progId)
+                    {
+                        return Activator.CreateInstance(type);
+                    }
+                }
+            }
+            throw new TypeLoadException("no class with ProgId " + progId + " in " + assembly.Location);
         }
 
         internal static void Log(string message)
