@@ -112,6 +112,7 @@ namespace IXREFEN.ALRAVIA
                     if (syncMode == SyncMode.eraseDataOnHandheld)
                     {
                         hhc.AddinSettings.SyncON = false;
+                        if (AddinUI.cmbbtnHHCSyncOn != null) AddinUI.cmbbtnHHCSyncOn.State = Microsoft.Office.Core.MsoButtonState.msoButtonUp;
                     }
                 }
                 dataFilter.createFilterResult();
@@ -950,6 +951,8 @@ namespace IXREFEN.ALRAVIA
                                 {
                                     hhoItem.Categories = categoryNewData;
                                 }
+                                // when only the contacts of the sync category go, one from the handheld is one of them
+                                if (itemType == OlItemType.olContactItem && !hhc.AddinSettings.SyncAllData) ((HHCOutlookContact)hhoItem).IsSyncable = true;
                                 hhoItem.setValuesToOutlook(newItemsFolder);
 
                                 if (m_appendedFromHHList == null)
@@ -1127,6 +1130,11 @@ namespace IXREFEN.ALRAVIA
                 if (itemType.Equals(OlItemType.olContactItem))
                 {
                     hhc.AddinSettings.ContactsReceived = itemNodes.Count;
+                    foreach (XmlNode contactNode in itemNodes)
+                    {
+                        // a ghost contact only carries appointments
+                        if (contactNode.FirstChild != null && contactNode.FirstChild.Name == "Activity") hhc.AddinSettings.ContactsReceived--;
+                    }
                 }
                 if (itemType.Equals(OlItemType.olAppointmentItem))
                 {

@@ -526,7 +526,8 @@ namespace IXREFEN.ALRAVIA.DomainModel
 			try
 			{
 				recurring = ht["Recurring"];
-				if (recurring != null)
+				// GetRecurrencePattern makes a single appointment recurring
+				if (recurring != null && (string)recurring != "None")
 				{
 					log.Debug("\tRecurring: " + (string)recurring);
 					HHCRecurrenceModel recurrenceModel = new HHCRecurrenceModel(AppointmentItem.GetRecurrencePattern());

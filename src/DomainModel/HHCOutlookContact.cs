@@ -763,7 +763,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 		   string[] tokens = cats.Split(delimiters);
 		   for(int j=0; j<tokens.Length; j++)
 		   {
-		    alCats.Add(tokens[j].Trim(), tokens[j].Trim());
+		    if(tokens[j].Trim().Length > 0) alCats.Add(tokens[j].Trim(), tokens[j].Trim());
 		   }
 
 		   if(value)
