@@ -318,6 +318,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 		/// <param name="e">The <see cref="LinkLabelLinkClickedEventArgs"/> instance containing the event data.</param>
 		private void OnCompanyWebSite_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
+			GlobalUtils.ProcessStart(this.llblCompanyWebSite.Text);
 		}
 
         /// <summary>

@@ -407,6 +407,12 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 			this.Close();
 		}
 
+		protected override void UpdateCommandOK(IXREFEN.ALRAVIA.CommandManagement.Command cmd)
+		{
+			// Nothing to edit: OK only closes.
+			this.btnOKNext.Enabled = true;
+		}
+
 		#region Method definitions
 
 		private void displayItemsDetails(DataFilterResult dfResult)

@@ -1,9 +1,8 @@
 /*
  * A DataGrid check box column whose cells are painted with the brushes a SetCellFormat handler
  * chooses per cell, and which raises BoolValueChanged when the user toggles the check box of the
- * cell being edited, by mouse or with the space bar. The grid toggles the box itself (while the
- * cell is edited, on mouse down or space); the column watches the grid's mouse and key events to
- * tell when that happened and raises the event once the toggle is done.
+ * cell being edited, by mouse or with the space bar. The column watches the grid's mouse and key
+ * events to tell when that happened, writes the toggled value and raises the event.
  */
 using System;
 using System.Drawing;
@@ -22,14 +21,15 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
         public event FormatCellEventHandler SetCellFormat;
 
         /// <summary>
-        /// Raised after the user toggled the check box of the edited cell; the new value is not
-        /// committed to the data source yet.
+        /// Raised after the user toggled the check box of the edited cell; the new value is already
+        /// in the data source.
         /// </summary>
         public event BoolValueChangedEventHandler BoolValueChanged;
 
         private DataGrid m_grid;
         private int m_editRow = -1;
         private int m_mouseDownRow = -1;
+        private CurrencyManager m_source;
 
         protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum,
             Brush backBrush, Brush foreBrush, bool alignToRight)
@@ -47,15 +47,18 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
         protected override void Edit(CurrencyManager source, int rowNum, Rectangle bounds, bool readOnly,
             string displayText, bool cellIsVisible)
         {
-            base.Edit(source, rowNum, bounds, readOnly, displayText, cellIsVisible);
+            // The base edit is left out: Mono's column paints the edited cell with the value read
+            // here and writes it back on leaving, over changes made since (see OnBoolValueChanged).
+            m_source = source;
             m_editRow = rowNum;
             AttachGrid(this.DataGridTableStyle.DataGrid);
         }
 
         protected override bool Commit(CurrencyManager dataSource, int rowNum)
         {
-            m_editRow = -1;
-            return base.Commit(dataSource, rowNum);
+            // The toggle is written at once (OnBoolValueChanged); the base would write a stale value.
+            Abort(rowNum);
+            return true;
         }
 
         protected override void Abort(int rowNum)
@@ -139,6 +142,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 
         private void OnBoolValueChanged(int row)
         {
+            SetColumnValueAtRow(m_source, row, TrueValue.Equals(GetColumnValueAtRow(m_source, row)) ? FalseValue : TrueValue);
             if (BoolValueChanged != null)
             {
                 BoolValueChanged(this, new BoolValueChangedEventArgs(row));

@@ -317,7 +317,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 						return false;
 					}
 
-					HttpWebRequest webReq = (HttpWebRequest) WebRequest.Create("https://sync.example/HHCOutlook/");
+					HttpWebRequest webReq = (HttpWebRequest) WebRequest.Create(this.addinSettings.HHCServer);
 							
 					webReq.Proxy = proxy;
 					HttpWebResponse webResp = (HttpWebResponse) webReq.GetResponse();

@@ -37,9 +37,6 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
             try {
                 InitializeComponent();
                 this.hho = Connect.HHCAddin;
-                // Set to OK up front so that a normal close reports OK; only the Cancel click
-                // changes it.
-                this.DialogResult = System.Windows.Forms.DialogResult.OK;
                 System.Collections.ArrayList config = getCustomConfigList();
                 dfConfig = new DataFilterConfig(hho.AddinSettings.SyncAllData, hho.AddinSettings.SendPrivateData, null, config);
                 reviewFilter = new DataFilter(IXREFEN.ALRAVIA.Shared.SyncMode.reviewData, dfConfig);
@@ -161,6 +158,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
         private bool bIsCalledByCancel;
         private delegate void CloseFormDelegate();
         private delegate void ShowProgressDelegate(double percent, string statusMsg);
+        private delegate void ShowStatusDelegate(string msg);
 
         /// <summary>
         /// Runs on the worker thread; form methods are reached through BeginInvoke so that they run
@@ -212,6 +210,11 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
             this.sbPanelStatus.Text = statusMsg;
         }
         private void showStatus(string msg) {
+            if (this.InvokeRequired) {
+                this.BeginInvoke(new ShowStatusDelegate(this.showStatus), new object[] { msg });
+                return;
+            }
+            this.sbPanelStatus.Text = msg;
         }
 
         // Events and DelegateCode

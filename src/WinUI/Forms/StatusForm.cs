@@ -389,12 +389,30 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 			this.btnOKNext.Enabled = true;
 			this.btnCancel.Visible = false;
 			this.btnCancel.Enabled = false;
+			this.hho.OnSyncEndedEvent += new OnSyncEndedEventHandler(this.hhoAddin_OnSyncEndedEvent);
+		}
+
+		protected override void OnClosed(EventArgs e)
+		{
+			this.hho.OnSyncEndedEvent -= new OnSyncEndedEventHandler(this.hhoAddin_OnSyncEndedEvent);
+			base.OnClosed(e);
+		}
+
+		protected override void UpdateCommandOK(IXREFEN.ALRAVIA.CommandManagement.Command cmd)
+		{
+			// Nothing to edit: OK only closes.
+			this.btnOKNext.Enabled = true;
 		}
 
 		private void hhoAddin_OnSyncEndedEvent()
 		{
+			// raised on the sync thread
+			if (this.InvokeRequired)
+			{
+				this.BeginInvoke(new SyncNowDelegate(this.hhoAddin_OnSyncEndedEvent));
+				return;
+			}
 			this.initStatusForm();
-			this.hho.OnSyncEndedEvent -= new OnSyncEndedEventHandler(this.hhoAddin_OnSyncEndedEvent);
 			this.Refresh();
 		}
 

@@ -471,6 +471,12 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
         {
             Close();
         }
+
+        protected override void UpdateCommandOK(IXREFEN.ALRAVIA.CommandManagement.Command cmd)
+        {
+            // Nothing to edit: OK only closes.
+            this.btnOKNext.Enabled = true;
+        }
 	}
 
 }
