@@ -385,7 +385,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 			this.btnSyncDataInfo.TabIndex = 2;
 			this.btnSyncDataInfo.Text = "Sync Data Info";
 			this.btnSyncDataInfo.UseVisualStyleBackColor = true;
-			this.btnSyncDataInfo.Click += new System.EventHandler(this.OnSyncDataInfo_Click);
+			this.btnSyncDataInfo.Click += new System.EventHandler(OnSyncDataInfo_Click);
 			// 
 			// cbDeleteFromOutlook
 			// 
@@ -726,7 +726,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
             EnableControls(true);
         }
 
-        private void OnSyncDataInfo_Click(object sender, EventArgs e)
+        internal static void OnSyncDataInfo_Click(object sender, EventArgs e)
         {
             try
             {

@@ -1003,39 +1003,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 
         private void OnCommandSyncDataInfo(Command cmd)
         {
-            try
-            {
-                bool continueProcess = false;
-                DataFilterResult result;
-
-                using (ReviewProgressForm rpForm = new ReviewProgressForm())
-                {
-                    rpForm.ShowDialog();
-
-                    if (rpForm.DialogResult == DialogResult.Cancel)
-                    {
-                        continueProcess = true;
-                    }
-                    else
-                    {
-                        continueProcess = false;
-                    }
-
-                    result = rpForm.reviewFilter.FilterResult;
-                }
-
-                if (!continueProcess)
-                {
-                    using (DBDetailsForm details = new DBDetailsForm(result))
-                    {
-                        details.ShowDialog();
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                log.Warn("OnCommandSyncDataInfo error: " + ex.Message);
-            }
+            PreferencesForm.OnSyncDataInfo_Click(this, EventArgs.Empty);
         }
 
         private void OnCommandAdvanced(Command cmd)
