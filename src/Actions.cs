@@ -174,7 +174,7 @@ namespace IXREFEN.ALRAVIA {
         /// </summary>
         public static void HHCMenuHelpClicked(CommandBarButton cmb, ref bool action)
         {
-            System.Diagnostics.Process.Start("http://docs.example/help");
+            GlobalUtils.ProcessStart("http://docs.example/help");
         }
 
         /// <summary>

@@ -267,7 +267,11 @@ namespace IXREFEN.ALRAVIA.Shared
 
 		public static void ProcessStart(String fileName) 
 		{
-			Process.Start(fileName);
+			// Mono's shell execute does not reach the desktop's opener: links go to xdg-open there
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+				Process.Start("xdg-open", fileName);
+			else
+				Process.Start(fileName);
 		}
 
 		public static string ConvertToMWareDateFormat (String stringDateTime) {

@@ -227,7 +227,7 @@ namespace Redemption
             }
         }
 
-        /// <summary>The cell of one item for one tag, typed by the tag; null when absent</summary>
+        /// <summary>The cell of one item for one tag, typed by the tag; null when absent (an absent date: the error code)</summary>
         internal static object GetCell(object item, int tag)
         {
             int id = (int)((uint)tag >> 16);
@@ -265,7 +265,7 @@ namespace Redemption
                 case PT_SYSTIME:
                     if (!(value is DateTime) || ((DateTime)value).Year >= 4500)
                     {
-                        return null;
+                        return unchecked((int)0x8004010F); // no date: MAPI's error cell, MAPI_E_NOT_FOUND
                     }
                     return ((DateTime)value).ToUniversalTime();
                 case PT_STRING8:
