@@ -66,9 +66,9 @@ namespace IXREFEN.ALRAVIA.Tests
         }
 
         /// <summary>
-        /// Settings as the completed wizard leaves them (account, server, default folders, the
-        /// field map's defaults, its config already sent), automatic sync off and an empty sync log:
-        /// the next Synchronize now sends everything as new.
+        /// Settings as the completed wizard leaves them (account, server, default folders, no private
+        /// data, the field map's defaults, its config already sent), automatic sync off and an empty
+        /// sync log: the next Synchronize now sends everything as new.
         /// </summary>
         public AddinSettings Configure(string user, string password)
         {
@@ -77,9 +77,11 @@ namespace IXREFEN.ALRAVIA.Tests
             settings.HHCUserName = user;
             settings.HHCPassword = new Password(password);
             settings.AccTypeName = AccountTypeName.BBPro;
+            settings.ContactsSyncFolders = settings.CalendarSyncFolders = settings.TasksSyncFolders = new string[0];
             settings.SetDefaultFoldersName();
             settings.SyncAllData = true;
             settings.DeleteFromOutlook = false;
+            settings.SendPrivateData = false;
             if (settings.SyncON)
             {
                 MenuButton(4).Execute();

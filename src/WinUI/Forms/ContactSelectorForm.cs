@@ -497,6 +497,8 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
 		
 		private void setSelected(int rowIndex, bool selected) {
 			this.ContactSelectorGrid[rowIndex, COLUMN_INDEX_SELECTED] = selected;
+			// the grid leaves the row in edit, and Apply writes committed changes only
+			Table.DefaultView[rowIndex].EndEdit();
 			this.ContactSelectorGrid.UnSelect(rowIndex);
 		}		
 				
