@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -202,7 +203,7 @@ namespace IXREFEN.ALRAVIA.Tests
         public void ContactSelectorPutsTheContactsCheckedOneByOneOrHighlightedIntoTheSyncCategory()
         {
             m_host.Configure(User, "secret");
-            Outlook.ContactItem[] chosen = Contacts.Items.Cast<Outlook.ContactItem>().Where(c => c.FirstName == "David" || c.FirstName == "Eva").ToArray();
+            Outlook.ContactItem[] chosen = Contacts.Items.Cast<Outlook.ContactItem>().Where(c => c.FirstName == "Anna" || c.FirstName == "David" || c.FirstName == "Eva").ToArray();
             foreach (Outlook.ContactItem contact in chosen)
             {
                 contact.Categories = "";
@@ -210,16 +211,36 @@ namespace IXREFEN.ALRAVIA.Tests
             }
             Func<ContactSelectorForm, string, int> row = (f, name) =>
                 ((System.Data.DataTable)f.ContactSelectorGrid.DataSource).Rows.Cast<System.Data.DataRow>().ToList().FindIndex(r => (string)r["FirstName"] == name);
+            // a user's click on a row's Sync check box: the pointer there, then the button down and up
+            Action<DataGrid, int> click = (grid, r) =>
+            {
+                Rectangle cell = grid.GetCellBounds(r, 0);
+                Point at = new Point(cell.X + cell.Width / 2, cell.Y + cell.Height / 2);
+                Cursor.Position = grid.PointToScreen(at);
+                foreach (int message in new[] { 0x201, 0x202 })
+                {
+                    typeof(Control).GetMethod("WndProc", Members).Invoke(grid,
+                        new object[] { Message.Create(grid.Handle, message, (IntPtr)1, (IntPtr)((at.Y << 16) | at.X)) });
+                }
+            };
             Drive(() => m_host.MenuButton(0).Execute(),
                 On<SettingsForm>(f => Get<RadioButton>(f, "rbSyncSelectedContacts").Checked = true),
                 On<SettingsForm>(f => Click(f, "btnSelectContacts")),
                 On<ContactSelectorForm>(f =>
                 {
-                    // Space on David's check box; then Eva highlighted alone, and "Check highlighted"
+                    // Space on David's check box; three clicks on Eva's; then Anna highlighted alone, and "Check highlighted"
+                    Label selected = Get<Label>(f, "lblNumSelectedContacts");
+                    string[] before = selected.Text.Split('/');
                     f.ContactSelectorGrid.CurrentCell = new DataGridCell(row(f, "David"), 0);
                     typeof(Control).GetMethod("OnKeyUp", Members).Invoke(f.ContactSelectorGrid, new object[] { new KeyEventArgs(Keys.Space) });
                     f.ContactSelectorGrid.UnSelect(row(f, "David"));
-                    f.ContactSelectorGrid.Select(row(f, "Eva"));
+                    for (int i = 0; i < 3; i++)
+                    {
+                        click(f.ContactSelectorGrid, row(f, "Eva"));
+                    }
+                    Assert.Equal((int.Parse(before[0]) + 2) + "/" + before[1], selected.Text);
+                    f.ContactSelectorGrid.UnSelect(row(f, "Eva"));
+                    f.ContactSelectorGrid.Select(row(f, "Anna"));
                     Get<CheckBox>(f, "cbCheckHighlighted").Checked = true;
                 }, f => f.ContactSelectorGrid.DataSource != null && Get<CheckBox>(f, "cbCheckAll").Enabled),
                 On<ContactSelectorForm>(Ok, f => Get<CheckBox>(f, "cbCheckAll").Enabled),

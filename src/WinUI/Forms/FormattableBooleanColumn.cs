@@ -29,6 +29,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
         private DataGrid m_grid;
         private int m_editRow = -1;
         private int m_mouseDownRow = -1;
+        private object m_mouseDownValue;
         private CurrencyManager m_source;
 
         protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum,
@@ -110,7 +111,8 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 
         /// <summary>
         /// A press on the cell already being edited toggles it; a press on another cell only
-        /// moves the edit there.
+        /// moves the edit there. Mono raises the grid's Click before its MouseUp: a toggle that a
+        /// Click handler already made in this click is not made again.
         /// </summary>
         private void OnGrid_MouseDown(object sender, MouseEventArgs e)
         {
@@ -118,6 +120,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
             if (e.Button == MouseButtons.Left && !ReadOnly && m_editRow != -1 && HitRow(e.X, e.Y) == m_editRow)
             {
                 m_mouseDownRow = m_editRow;
+                m_mouseDownValue = GetColumnValueAtRow(m_source, m_editRow);
             }
         }
 
@@ -125,7 +128,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
         {
             int row = m_mouseDownRow;
             m_mouseDownRow = -1;
-            if (row != -1 && HitRow(e.X, e.Y) == row)
+            if (row != -1 && HitRow(e.X, e.Y) == row && m_mouseDownValue.Equals(GetColumnValueAtRow(m_source, row)))
             {
                 OnBoolValueChanged(row);
             }
