@@ -119,7 +119,8 @@ namespace IXREFEN.ALRAVIA.Controllers
         {
             // Handlers run before the data is marked dirty, so during this call they still see the
             // IsDataDirty value from before the update.
-            this.ControllerDataUpdated(this, e);
+            if (this.ControllerDataUpdated != null)
+                this.ControllerDataUpdated(this, e);
             m_isDataDirty = true;
         }
         public event DelegateControllerDataUpdated ControllerDataUpdated;

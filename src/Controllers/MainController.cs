@@ -64,7 +64,8 @@ namespace IXREFEN.ALRAVIA.Controllers
 
 		public void OnConfigurationUpdated(ControllerDataUpdatedArgs e)
 		{
-			m_configurationUpdated(this,e);
+			if (m_configurationUpdated != null)
+				m_configurationUpdated(this,e);
 
 			m_isDataDirty = true;
 		}

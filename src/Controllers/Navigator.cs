@@ -57,7 +57,7 @@ namespace IXREFEN.ALRAVIA.Controllers
 				if (state.IsFirst)
 					return state;
 			}
-			if (state == null)
+			if (state == null || !state.IsFirst)
 				throw new ApplicationException(" Initial state not defined in graph navigator!");			
 			return state;
 		}

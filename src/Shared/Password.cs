@@ -1,9 +1,10 @@
 /*
- * Holds a password only as base64 Rijndael ciphertext and decrypts it on demand. Both directions
- * derive key and IV with PasswordDeriveBytes from the key string and a salt made of the ASCII
- * digits of that string's length, so a 12-character key salts with "12", and decryption works only
- * with the same key. The parameterless constructor stores nothing and leaves EncryptedText to be
- * set. Equals compares plaintexts.
+ * Holds a password only as base64 ciphertext and decrypts it on demand. Given a key, it is
+ * Rijndael ciphertext: both directions derive key and IV with PasswordDeriveBytes from the key
+ * string and a salt made of the ASCII digits of that string's length, so a 12-character key salts
+ * with "12", and decryption works only with the same key. Without a key it is protected for the
+ * current user (DPAPI); text written before under the empty key still decrypts. The parameterless
+ * constructor stores nothing and leaves EncryptedText to be set. Equals compares plaintexts.
  */
 using System;
 using System.Text;
@@ -29,7 +30,7 @@ namespace IXREFEN.ALRAVIA.Shared
 
 		public Password (string password) 
 		{
-			m_password = this.encryptString (password, this.Key);
+			m_password = Convert.ToBase64String (ProtectedData.Protect (Encoding.Unicode.GetBytes (password), null, DataProtectionScope.CurrentUser));
 		}
 
 		public Password (string password, string key) 
@@ -49,8 +50,8 @@ namespace IXREFEN.ALRAVIA.Shared
 			}
 		}
 		/// <summary>
-		/// The getter replaces a missing key so encryption and decryption are always given a
-		/// non-null string; the one-argument constructor relies on this.
+		/// The getter replaces a missing key so decryption is always given a non-null string;
+		/// text that is not protected for the user was encrypted under this empty key.
 		/// </summary>
 		private string Key
 		{
@@ -72,6 +73,16 @@ namespace IXREFEN.ALRAVIA.Shared
 		 */
 		public string getDecryptedText () 
 		{
+			if (this.m_key == null)
+			{
+				try
+				{
+					return Encoding.Unicode.GetString (ProtectedData.Unprotect (Convert.FromBase64String (this.m_password), null, DataProtectionScope.CurrentUser));
+				}
+				catch (CryptographicException)
+				{
+				}
+			}
 			return this.decryptString (this.m_password, this.Key);
 		}
 		
@@ -116,7 +127,7 @@ namespace IXREFEN.ALRAVIA.Shared
 		 */
 		public override int GetHashCode  () 
 		{
-			return base.GetHashCode ();
+			return this.getDecryptedText ().GetHashCode ();
 		}
 		
         /**

@@ -43,6 +43,10 @@ namespace IXREFEN.ALRAVIA.Tests
             Assert.Equal(!syncOn, settings.SyncON);
             buttons[4].Execute();
             Assert.Equal(syncOn, settings.SyncON);
+
+            // the main controller's configuration update has no subscriber; it marks the data dirty
+            Connect.MainController.OnConfigurationUpdated(new IXREFEN.ALRAVIA.Controllers.ControllerDataUpdatedArgs("Wizard"));
+            Assert.True(Connect.MainController.IsDataDirty);
         }
     }
 }

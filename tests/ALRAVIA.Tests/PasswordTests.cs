@@ -18,6 +18,13 @@ namespace IXREFEN.ALRAVIA.Tests
             copy.EncryptedText = password.EncryptedText;
             Assert.Equal("s3cret ü", copy.getDecryptedText());
             Assert.Equal("", new Password("").getDecryptedText());
+
+            // the empty key opens neither the text nor a copy of it, but text written under it still reads
+            Password emptyKey = new Password("", "");
+            emptyKey.EncryptedText = password.EncryptedText;
+            Assert.NotEqual("s3cret ü", SafeDecrypt(emptyKey));
+            copy.EncryptedText = new Password("s3cret ü", "").EncryptedText;
+            Assert.Equal("s3cret ü", copy.getDecryptedText());
         }
 
         [Fact]

@@ -54,5 +54,13 @@ namespace IXREFEN.ALRAVIA.Tests
             Assert.False(main.IsFirst);
             Assert.Equal("Welcome", navigator.GetFirstState().Name);
         }
+
+        [Fact]
+        public void DataUpdateWithoutHandlersMarksTheDataDirty()
+        {
+            WizardController controller = new WizardController(null, CreateWizardNavigator(), null);
+            controller.OnControllerDataUpdated(new ControllerDataUpdatedArgs("Main"));
+            Assert.True(controller.IsDataDirty);
+        }
     }
 }
