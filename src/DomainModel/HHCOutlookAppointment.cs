@@ -73,7 +73,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 				if (!isException)
 				{
 					entryId = AppointmentItem.EntryID;
-					if (entryId != null || entryId != "")
+					if (entryId != null && entryId != "")
 					{
 						values.Add("ID", Util.returnIfExists(entryId));
 					}
@@ -264,12 +264,12 @@ namespace IXREFEN.ALRAVIA.DomainModel
 					Outlook.AppointmentItem newItem = (Outlook.AppointmentItem)folder.Items.Add(Outlook.OlItemType.olAppointmentItem);
 					HHCOutlookAppointment newAppointment = new HHCOutlookAppointment(newItem);
 					newAppointment.setValuesToOutlook(exceptionValues, mf);
-					newAppointment.AppointmentItem.Copy();
-					exceptionAppointment.deleteItem();
 					newItem.Delete();
+					newAppointment.Dispose();
 
 					exceptionValues.Remove("ID");
 					exceptionValues.Add("ID", createExceptionID(exceptionAppointment.EntryID, exc[i].OriginalDate));
+					exceptionAppointment.Dispose();
 				}
 				else
 				{
@@ -463,7 +463,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 				value = properties["DurationMins"];
 				if (value != null)
 				{
-					AppointmentItem.Duration = Convert.ToInt16(value);
+					AppointmentItem.Duration = Convert.ToInt32(value);
 				}
 			}
 			catch (Exception ex)
