@@ -763,7 +763,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 		   string[] tokens = cats.Split(delimiters);
 		   for(int j=0; j<tokens.Length; j++)
 		   {
-		    if(tokens[j].Trim().Length > 0) alCats.Add(tokens[j].Trim(), tokens[j].Trim());
+		    if(tokens[j].Trim().Length > 0) alCats[tokens[j].Trim()] = tokens[j].Trim();
 		   }
 
 		   if(value)
@@ -884,13 +884,13 @@ namespace IXREFEN.ALRAVIA.DomainModel
 		   return;
 		  }
 
-		  if(olPropName.Equals("BusinessTelephoneNumber"))
+		  if(olPropName.Equals("BusinessTelephoneNumber") && actPropName.Equals("Phone"))
 		  {
 		   phoneInfo.setPhone(actPropName, olPropName, propValue);
 		   return;
 		  }
 
-		  if(olPropName.Equals("Business2TelephoneNumber"))
+		  if(olPropName.Equals("Business2TelephoneNumber") && actPropName.Equals("Phone"))
 		  {
 		   phoneInfo.setPhone(actPropName, olPropName, propValue);
 		   return;
@@ -949,7 +949,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 
 		  int extIdx = 0;
 		  string extSeparator = Connect.HHCAddin.AddinSettings.ExtSeparator;
-		  extIdx = phoneNo.Trim().LastIndexOf(extSeparator);
+		  extIdx = phoneNo.LastIndexOf(extSeparator);
 		  if(extIdx < 0)
 		  {return phoneNo;}
 		  return phoneNo.Substring(0,extIdx);
@@ -962,7 +962,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 
 			int extIdx = 0;
 			string extSeparator = Connect.HHCAddin.AddinSettings.ExtSeparator;
-			extIdx = phoneNo.Trim().LastIndexOf(extSeparator);
+			extIdx = phoneNo.LastIndexOf(extSeparator);
 			if(extIdx < 0)
 			{return "";}
 			return phoneNo.Substring(extIdx + 1);
@@ -1055,7 +1055,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 
 		  public string getAsstPhone()
 		  {
-		   return createPhoneNo(HH_AsstExt,HH_AsstExt);
+		   return createPhoneNo(m_AsstPhone,HH_AsstExt);
 		  }
 
 		  public void setAsstPhone(string hhPhone, string mapName)
