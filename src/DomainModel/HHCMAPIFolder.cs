@@ -61,12 +61,13 @@ namespace IXREFEN.ALRAVIA.DomainModel
         {
             // Splitt (UNIX/WINDOWS)
             string[] strFoldersName = getFolderNamesFromPath(fullFolderPath);
-            // An empty path releases whatever folder is currently held instead of resolving a new
-            // one.
-            if (strFoldersName == null || fullFolderPath.Equals(""))
+            // An empty path, or one of separators only, releases whatever folder is currently held
+            // instead of resolving a new one.
+            if (strFoldersName == null || strFoldersName.Length == 0 || fullFolderPath.Equals(""))
             {
                 log.Debug("\tEmpty path - dispose COM object MAPIFolder! ");
                 IXREFEN.ALRAVIA.Shared.Util.disposeCOMObject(m_MAPIFolder);
+                m_MAPIFolder = null;
             }
             else
             {
@@ -84,9 +85,11 @@ namespace IXREFEN.ALRAVIA.DomainModel
                         // go through all folders in the path
                         for (int i = 1; i < strFoldersName.Length; i++)
                         {
-                            // Each step overwrites the field with the child, so only the deepest
-                            // folder reached stays referenced.
+                            // Each step replaces the field with the child and releases the parent,
+                            // so only the deepest folder reached stays referenced.
+                            MAPIFolder parentFolder = m_MAPIFolder;
                             m_MAPIFolder = m_MAPIFolder.Folders[(object)strFoldersName[i]];
+                            IXREFEN.ALRAVIA.Shared.Util.disposeCOMObject(parentFolder);
                         }
                         
                     }
@@ -98,8 +101,10 @@ namespace IXREFEN.ALRAVIA.DomainModel
                     String sMessage = String.Format(HHCAddin.getResourceString("exception.mapifolder.notfound"), fullFolderPath, ex.Message);
                     log.Error(sMessage);
                     IXREFEN.ALRAVIA.Shared.Util.MessageBox(sMessage, MessageBoxIcon.Warning);
-                    // Releases whatever folder the walk had reached before the failure.
+                    // Releases whatever folder the walk had reached before the failure; the wrapper
+                    // then holds no folder.
                     IXREFEN.ALRAVIA.Shared.Util.disposeCOMObject(m_MAPIFolder);
+                    m_MAPIFolder = null;
                 }
             }
         }
@@ -197,7 +202,9 @@ namespace IXREFEN.ALRAVIA.DomainModel
                 while (parentAsObject is MAPIFolder)
                 {
                     pathArray.Add(((MAPIFolder)parentAsObject).Name);
+                    Object ancestorFolder = parentAsObject;
                     parentAsObject = ((MAPIFolder)parentAsObject).Parent;
+                    IXREFEN.ALRAVIA.Shared.Util.disposeCOMObject(ancestorFolder);
                 }
                 StringBuilder sBuf = new StringBuilder();
 
