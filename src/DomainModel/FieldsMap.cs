@@ -250,6 +250,10 @@ namespace IXREFEN.ALRAVIA.DomainModel
             {
                 // Free-up resources
                 xmlDoc = null;
+                if (fs != null)
+                {
+                    fs.Close();
+                }
                 fs = null;
                 mappedFieldNodeList = null;
                 tmpNodeList = null;

@@ -454,7 +454,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 				fieldValue = fVal["ActualWork"];
 				if(fieldValue != null) 
 				{
-					this.TaskItem.ActualWork = (int) Convert.ToInt16(fieldValue);
+					this.TaskItem.ActualWork = Convert.ToInt32(fieldValue);
 				}
 			}
 			catch(System.Exception ex)
@@ -496,7 +496,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 				fieldValue = fVal["TotalWork"];
 				if(fieldValue != null) 
 				{
-					this.TaskItem.TotalWork = (int) Convert.ToInt16(fieldValue);
+					this.TaskItem.TotalWork = Convert.ToInt32(fieldValue);
 				}
 			}
 			catch(System.Exception ex)
@@ -532,7 +532,11 @@ namespace IXREFEN.ALRAVIA.DomainModel
 					HHCRecurrenceModel rm = null;
 					try
 					{
-						rm = new HHCRecurrenceModel(TaskItem.GetRecurrencePattern());
+						// GetRecurrencePattern makes a single task recurring
+						if((string) fieldValue != "None")
+						{
+							rm = new HHCRecurrenceModel(TaskItem.GetRecurrencePattern());
+						}
 					}
 					catch(System.Exception e)
 					{
