@@ -234,6 +234,41 @@ namespace IXREFEN.ALRAVIA.Tests
         }
 
         [Fact]
+        public void ReadingARecurringAppointmentKeepsItsChangedOccurrenceAndAddsNoItem()
+        {
+            m_host.Configure(User, "secret");
+            MAPIFolder calendar = Folder(OlDefaultFolders.olFolderCalendar);
+            AppointmentItem series = (AppointmentItem)calendar.Items.Add(OlItemType.olAppointmentItem);
+            series.Subject = "Standup";
+            series.Start = DateTime.Today.AddHours(9);
+            series.GetRecurrencePattern().RecurrenceType = OlRecurrenceType.olRecursDaily;
+            series.Save();
+            AppointmentItem moved = series.GetRecurrencePattern().GetOccurrence(DateTime.Today.AddDays(1));
+            moved.Start = moved.Start.AddHours(2);
+            moved.Save();
+            int items = calendar.Items.Count;
+
+            Assert.Null(m_host.RunSync(() => m_host.MenuButton(1).Execute()));
+
+            Assert.False(series.GetRecurrencePattern().Exceptions[1].Deleted);
+            Assert.Equal(items, calendar.Items.Count);
+        }
+
+        [Fact]
+        public void ANumberFromAnotherFieldMappedToTheSecondBusinessPhoneIsSaved()
+        {
+            AddinSettings settings = m_host.Configure(User, "secret");
+            settings.ConfigData.FieldsInfo.Cast<HHCFieldInfo>().Single(f => f.BBName == "HomePhone").OutlookName = "Business2TelephoneNumber";
+            PutReturn("business2.xml", "<ContactCnt>1</ContactCnt><ContactInfo BBID=\"N5101\" ETime=\"2026-12-17T118-15-0-000\"><FirstName>Dora</FirstName><LastName>Test</LastName><HomePhone>555 0123</HomePhone></ContactInfo>");
+            int before = m_host.Inbox(User).Length;
+
+            Assert.Null(m_host.RunSync(() => m_host.MenuButton(1).Execute()));
+
+            string id = Assert.Single(Uploads(before)).SelectSingleNode("/hhosync/ContactInfo[@BBID='N5101']/@ID").Value.Substring(1);
+            Assert.Equal("555 0123", ((ContactItem)m_host.Outlook.Session.GetItemFromID(id)).Business2TelephoneNumber);
+        }
+
+        [Fact]
         public void AFailedSyncEndsWithItsMessageAndTheNextOneStillSendsEverything()
         {
             AddinSettings settings = m_host.Configure(User, "secret");
