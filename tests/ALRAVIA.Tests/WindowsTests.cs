@@ -319,16 +319,66 @@ namespace IXREFEN.ALRAVIA.Tests
         [Fact]
         public void SettingsDialogWhoseAccountTestFailsOnOkStaysOpenAndKeepsTheSettings()
         {
-            // OK writes the form into the live settings before it tests the account
+            // OK tests the account before it writes the form into the live settings
             AddinSettings settings = m_host.Configure(User, "secret");
+            Step failed = Box(DialogResult.OK, "wrong");
             Drive(() => m_host.MenuButton(0).Execute(),
                 On<SettingsForm>(f => Get<TextBox>(f, "txtPassword").Text = "wrong"),
                 On<SettingsForm>(Ok),
-                Box(DialogResult.OK, "wrong"),
+                new Step { Is = failed.Is, Act = f => { Assert.Equal("secret", settings.HHCPassword.getDecryptedText()); failed.Act(f); } },
                 On<SettingsForm>(f => Click(f, "btnCancel")),
                 Box(DialogResult.Yes, UIText("warn.dialog.aborted")));
             Assert.Equal("secret", settings.HHCPassword.getDecryptedText());
             Assert.Equal("secret", Saved().HHCPassword.getDecryptedText());
+        }
+
+        [Fact]
+        public void ProxyWhoseAuthenticationIsUncheckedIsSavedWithoutIt()
+        {
+            AddinSettings settings = m_host.Configure(User, "secret");
+            settings.Proxy = new ProxySettings { Enabled = true, Address = "127.0.0.1", Port = "3128", AuthorizationRequired = true, ProxyUserName = "proxy" };
+            Drive(() => m_host.MenuButton(5).Execute(),
+                On<PreferencesForm>(f => Click(f, "btnProxySettings")),
+                On<ProxySettingsForm>(f =>
+                {
+                    Get<CheckBox>(f, "chkAuthenticationRequired").Checked = false;
+                    Click(f, "btnTestProxy");
+                    Ok(f);
+                }),
+                On<PreferencesForm>(Ok));
+            bool required = Saved().Proxy.AuthorizationRequired;
+            settings.Proxy = new ProxySettings();
+            Assert.False(required);
+        }
+
+        [Fact]
+        public void ContactSelectorChecksAllContactsOnItsOwnThread()
+        {
+            // the grid shows the table, so its rows change on the window's thread (this one)
+            m_host.Configure(User, "secret").SyncAllData = false;
+            int own = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            System.Collections.Concurrent.ConcurrentBag<int> changedOn = new System.Collections.Concurrent.ConcurrentBag<int>();
+            Drive(() => m_host.MenuButton(0).Execute(),
+                On<SettingsForm>(f => Click(f, "btnSelectContacts")),
+                On<ContactSelectorForm>(f =>
+                {
+                    ((System.Data.DataTable)f.ContactSelectorGrid.DataSource).ColumnChanged += (s, e) => changedOn.Add(System.Threading.Thread.CurrentThread.ManagedThreadId);
+                    Get<CheckBox>(f, "cbCheckAll").Checked = true;
+                }, f => f.ContactSelectorGrid.DataSource != null && Get<CheckBox>(f, "cbCheckAll").Enabled),
+                On<ContactSelectorForm>(f => Click(f, "btnCancel"), f => Get<CheckBox>(f, "cbCheckAll").Enabled),
+                On<SettingsForm>(f => Click(f, "btnCancel")));
+            Assert.NotEmpty(changedOn);
+            Assert.All(changedOn, thread => Assert.Equal(own, thread));
+        }
+
+        [Fact]
+        public void ProgressFormRunningAMethodClosesWhenTheMethodHasRun()
+        {
+            // RunMethod on the tracked form, not yet shown (a shown one runs on a second window thread,
+            // which Mono's X client does not always survive): its dialog closes, else the driver cancels it after 30 s
+            ProgressForm tracked = (ProgressForm)Activator.CreateInstance(typeof(ProgressForm), true);
+            Drive(() => tracked.RunMethod(new System.Collections.ArrayList(), "TrimToSize", new object[0]));
+            Assert.Null(ProgressForm.progressForm);
         }
 
         #endregion

@@ -3,7 +3,8 @@
  * current state and navigation between states. InitializeWizard must run before any button is
  * used. It picks wizard or single-dialog mode, hands the controller's data to InitializeView and
  * shows the view for the current state id. Next validates the current step and then advances. On
- * the last step, or in dialog mode, Next finishes and saves GetWizardData through the controller.
+ * the last step, or in dialog mode once the view validates, Next finishes and saves GetWizardData
+ * through the controller.
  * Subclasses supply the views, validation and data through the virtual methods, while closing
  * decides between asking to abort and saving.
  */
@@ -237,7 +238,8 @@ namespace IXREFEN.ALRAVIA.WinUI.BaseForms
         protected virtual void DoFinish()
         {
             // DialogResult is set before Close so that OnForm_Closing takes its OK branch instead
-            // of asking whether to abort.
+            // of asking whether to abort. In dialog mode invalid data is not saved: the form stays open.
+            if (m_formMode.Equals(WizardFormMode.Dialog) && !ValidateCurrentViewData(m_controller.CurrentState.ID)) return;
             m_controller.SaveData(this.GetWizardData());
             this.DialogResult = DialogResult.OK;
             this.Close();
@@ -311,8 +313,8 @@ namespace IXREFEN.ALRAVIA.WinUI.BaseForms
 
         private void btnOKNext_Click(object sender, System.EventArgs e)
         {
-            // Finishing skips ValidateCurrentViewData here. On any other step, the wizard advances
-            // only when the current step validates.
+            // Finishing skips ValidateCurrentViewData here (DoFinish validates in dialog mode). On
+            // any other step, the wizard advances only when the current step validates.
             if (m_controller.CurrentState.IsLast || m_formMode.Equals(WizardFormMode.Dialog))
             {
                 this.DoFinish();

@@ -107,13 +107,11 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
 			if( disposing ) {
 				if( components != null ) {
 					components.Dispose();
-				
-					if (disabledBackBrush != null) {
-						disabledBackBrush.Dispose();
-						disabledTextBrush.Dispose();
-						currentRowFont.Dispose();
-					}
-				
+				}
+				if (disabledBackBrush != null) {
+					disabledBackBrush.Dispose();
+					disabledTextBrush.Dispose();
+					currentRowFont.Dispose();
 				}
 			}
 			
@@ -424,13 +422,18 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
 					}
 				}
 				
+			}
+			catch (Exception ex) {
+				log.Warn(ex.Message);
+				Util.MessageBox("Loading the contacts failed. Error is:" + ex.Message, MessageBoxIcon.Error);
+			}
+			// the grid is bound once, after the last folder (also after a failed one), so no row is
+			// added to the bound table from this thread
+			if (this.bIsLastFolder) {
 				Table.AcceptChanges();
 
 				BindToDataGridDelegate dl = new BindToDataGridDelegate(this.DataBindToDataGrid);
 				this.BeginInvoke(dl);
-			}
-			catch (Exception ex) {
-				log.Warn(ex.Message);
 			}
 		}
 		
@@ -465,7 +468,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
 					entryID = (string)row["EntryID"];
 					isSyncable = (bool)row[COLUMN_NAME_SELECTED];
 				
-					bool isSyncableCategories = HHCOutlookContact.isSyncable((string)row["Categories"]);
+					bool isSyncableCategories = HHCOutlookContact.isSyncable(Util.returnIfExists(row["Categories"]));
 
 					if (isSyncableCategories != isSyncable) {
 						try {
@@ -527,7 +530,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
 			
 			CurrencyManager cm = (CurrencyManager)this.BindingContext[Table];
 				
-			for (int i = 0; i < cm.Count - 1; i++) {
+			for (int i = 0; i < cm.Count; i++) {
 				if (ContactSelectorGrid.IsSelected(i)) {		
 		    	   	count++;
 		    	   	if (count > 1) {
@@ -782,10 +785,13 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
        			int total = tbl.Rows.Count;
        			
        			try {		
-					for (int i = 0; i < total; i++) {
-						tbl.Rows[i][0] = isChecked;
-						count++;
-					}
+					// the grid shows this table: its rows change on the form's thread
+					selectorForm.Invoke((MethodInvoker)delegate {
+						for (int i = 0; i < total; i++) {
+							tbl.Rows[i][0] = isChecked;
+							count++;
+						}
+					});
 	       		}
 	    	   	catch(Exception ex) {
 					ContactSelectorForm.log.Error(ex.Message);

@@ -35,22 +35,22 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 		
 
         /// <summary>
-        /// Any exception is only logged at debug level; because InitializeComponent is the last
-        /// step, a failure while building the root folders leaves the form without its tree.
+        /// InitializeComponent is the first step, so a failure while building the root folders
+        /// (logged as a warning) leaves the form with its tree, empty.
         /// </summary>
         public PickFolderForm(string[] rootFullFolderPaths, OlItemType outlookType) 
         {
             try 
             {
+                // Required for Windows Form Designer support
+                InitializeComponent();
                 m_selectedFolders = this.GetRootFolders(rootFullFolderPaths);  
                 m_outlookType = outlookType;
                 hho = Connect.HHCAddin;
-                // Required for Windows Form Designer support
-                InitializeComponent();
             }
             catch (Exception ex)
             {
-                log.Debug(ex.Message);
+                log.Warn(ex.Message);
             }
 		}
 

@@ -88,6 +88,10 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 			{
 				components.Dispose();
 			}
+			if (disposing)
+			{
+				hho.ConfigurationUpdated -= new DelegateConfigurationUpdated(OnConfigurationUpdated);
+			}
 			base.Dispose(disposing);
 		}
 		#endregion
@@ -549,6 +553,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
                     p.StartInfo.FileName = "notepad";
                     p.StartInfo.Arguments = ofdLogFile.FileName;
                     p.Start();
+                    p.Dispose();
                 }
                 catch (Exception exc1)
                 {
@@ -676,9 +681,9 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 				hasText = new FormValidator.ControlValidator( FormValidator.HasTextValidator ),
 				isValidURL = new FormValidator.ControlValidator( FormValidator.IsDataValid );
 
-            if( ( (int)cmbDayTime.SelectedValue == 0 ) &&
-                ( (int)cmbNightTime.SelectedValue == 0 ) && 
-                ( (int)cmbWeekends.SelectedValue == 0 ) )
+            if( ( Convert.ToInt32( cmbDayTime.SelectedValue ) == 0 ) &&
+                ( Convert.ToInt32( cmbNightTime.SelectedValue ) == 0 ) && 
+                ( Convert.ToInt32( cmbWeekends.SelectedValue ) == 0 ) )
             {
                 IXREFEN.ALRAVIA.Shared.GlobalUtils.Message( m_ResManager.GetString("warn.settings.nosync"), MessageBoxIcon.Exclamation );
                 return false;

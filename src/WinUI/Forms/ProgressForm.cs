@@ -289,8 +289,10 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 				if (progressForm.m_displayModal)
 				{
 					// ShowDialog runs this thread's message loop until the form closes, so the
-					// thread lives as long as the window.
-					progressForm.ShowDialog();
+					// thread lives as long as the window; a closed dialog is disposed.
+					ProgressForm shown = progressForm;
+					shown.ShowDialog();
+					shown.Dispose();
 				}
 				else
 				{
@@ -358,8 +360,10 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 
 		private void ExecuteMethod()
 		{
-			// Whether the target returns, throws or is interrupted, the finally block closes this
-			// instance.
+			// Whether the target returns, throws or is interrupted, the finally block closes the
+			// dialog that RunMethodThread shows, once DisplayForm has built it (it is then the
+			// tracked form in place of this instance), and then this instance if it is shown; each
+			// on its own thread.
 			try
 			{
 				CallMethod();
@@ -370,7 +374,15 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 			}
 			finally
 			{
-				Close();
+				while (progressForm == this)
+				{
+					Thread.Sleep(5);
+				}
+				CloseForm();
+				if (IsHandleCreated)
+				{
+					BeginInvoke(new MethodInvoker(Close));
+				}
 			}
 
 		}

@@ -232,6 +232,10 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 					this.ProxySettings.ProxyUserName = this.txtUserName.Text;
 					this.ProxySettings.ProxyPassword = new Shared.Password(this.txtPassword.Text);
 				}
+				else
+				{
+					this.ProxySettings.AuthorizationRequired = false;
+				}
 			}
 			else
 			{

@@ -153,7 +153,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
 
         /// <summary>
         /// Set by the Cancel click before it aborts the worker, so the worker's catch block, which
-        /// also receives the ThreadAbortException, skips the error message box.
+        /// also receives the ThreadAbortException, skips the error message box and the close.
         /// </summary>
         private bool bIsCalledByCancel;
         private delegate void CloseFormDelegate();
@@ -179,8 +179,9 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms {
                 if (!bIsCalledByCancel) {
                     string msg = hho.getResourceString("error.review.calculatecontacts");
                     IXREFEN.ALRAVIA.Shared.Util.MessageBox(msg + ex.Message, MessageBoxIcon.Hand);
+                    // closed on the form's own thread; after Cancel the click has closed it already
+                    this.BeginInvoke(new CloseFormDelegate(this.Close));
                 }
-                this.Close();
                 try {
                     // thread will abort only if running
                     if (tReviewProgressThread.IsAlive) {

@@ -894,9 +894,11 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
         /// Sets the result without a second Close: under Mono setting DialogResult on a modal form
         /// already raises Closing, and a Close after a cancelled Closing would raise it again with
         /// DialogResult None (a second abort prompt, or the discard prompt after a failed OK).
+        /// In dialog mode the page is validated first, so a failed OK leaves the live settings as they were.
         /// </summary>
         protected override void DoFinish()
         {
+            if (!IsInWizardMode && !ValidateCurrentViewData(Controller.CurrentState.ID)) return;
             Controller.SaveData(this.GetWizardData());
             this.DialogResult = DialogResult.OK;
         }

@@ -280,6 +280,8 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
             catch (System.Exception e0)
             {
                 log.Warn(e0.Message);
+                Cursor.Current = Cursors.Default;
+                Util.MessageBox("Loading the calendar failed. Error is:" + e0.Message, MessageBoxIcon.Error);
             }
         }
 
@@ -367,6 +369,8 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
             catch (System.Exception e0)
             {
                 log.Warn(e0.Message);
+                Cursor.Current = Cursors.Default;
+                Util.MessageBox("Loading the tasks failed. Error is:" + e0.Message, MessageBoxIcon.Error);
             }
         }
 
