@@ -144,6 +144,7 @@ namespace IXREFEN.ALRAVIA {
                     }
 
                     itemscount.Total += hhcMFolder.MAPIFolder.Items.Count - contactnotcontact;
+                    contactnotcontact = 0;
                     if (syncAll) {
                         itemscount.Syncable += mapiTable.RowCount;
                     }
@@ -334,6 +335,11 @@ namespace IXREFEN.ALRAVIA {
                                     throw new HHCExceptionMaxLimitExceeded(ex.Message);
                                 } catch (Exception ex) {
                                     log.Warn("\tProcessing items: " + ex.Message);
+                                    // in a sync an item left out keeps its SyncLog row at 'D' and goes to the handheld as
+                                    // deleted: the sync fails instead; only items of a kind that is not synced are skipped
+                                    if (syncMode != Shared.SyncMode.reviewData && !(ex is UnsupportedOutlookTypeException)) {
+                                        throw;
+                                    }
                                 }
                                 rows = Util.refreshGC(rows);
                             }
@@ -604,12 +610,13 @@ namespace IXREFEN.ALRAVIA {
         }
 
         private void addDeletedItemsToFilter() {
+            OleDbDataReader drReader = null;
             try {
                 if (conSyncLog != null) {
                     // Filter SyncLog by UpdateType = 'D' and select EntryID and ItemType column
                     string updateType = "D";
                     cmdSelectUpdateType.Parameters[0].Value = updateType;
-                    OleDbDataReader drReader = cmdSelectUpdateType.ExecuteReader();
+                    drReader = cmdSelectUpdateType.ExecuteReader();
 
                     int ordItemType = drReader.GetOrdinal("ItemType");
                     int ordEntryID = drReader.GetOrdinal("EntryID");
@@ -623,6 +630,12 @@ namespace IXREFEN.ALRAVIA {
                 }
             } catch (Exception ex) {
                 log.Warn("Error adding deleted items to the filter. Error is: " + ex.Message);
+                // the sync would drop the 'D' rows without telling the handheld: it fails instead
+                throw new HHCException(ex.Message);
+            } finally {
+                if (drReader != null) {
+                    drReader.Close();
+                }
             }
         }
 

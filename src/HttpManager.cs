@@ -63,6 +63,8 @@ namespace IXREFEN.ALRAVIA
             int fileIndex = 0;
             int resendNo = 3;
             string[] filesFrom = Directory.GetFiles(path, searchPattern);
+            // the chunks go in the order their names were written in: the first one carries Flush
+            Array.Sort(filesFrom, StringComparer.Ordinal);
 
             int attemptNo = 1;
             string filePath = "";
@@ -472,6 +474,11 @@ namespace IXREFEN.ALRAVIA
 
                     if (retryAttemptsNo < retryConfigValue)
                     {
+                        // an error answer holds its pooled connection until it is closed
+                        if (we.Response != null)
+                        {
+                            we.Response.Close();
+                        }
                         retryAttemptsNo++;
                         log.Warn("\tResending ...");  
                     }

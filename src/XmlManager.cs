@@ -175,6 +175,10 @@ namespace IXREFEN.ALRAVIA
             }
             finally
             {
+                if (xtw != null)
+                {
+                    xtw.Close();
+                }
                 xtw = null;
             }
         }
@@ -521,7 +525,7 @@ namespace IXREFEN.ALRAVIA
             }
             XmlDocument returnDoc;
             XmlDocument updateDoc;
-            FileStream fs;
+            FileStream fs = null;
             try
             {
                 returnDoc = new XmlDocument();
@@ -548,6 +552,10 @@ namespace IXREFEN.ALRAVIA
             {
                 returnDoc = null;
                 updateDoc = null;
+                if (fs != null)
+                {
+                    fs.Close();
+                }
                 fs = null;
                 log.Debug("\t/conflictManager");
                 Util.refreshGC(-1);
@@ -692,6 +700,7 @@ namespace IXREFEN.ALRAVIA
             string idName = "ID";
             bool isUpdated = false;
             bool isUpdatedR = false;
+            bool hasActivities = false;
             string retFileRName = ReturnXmlFile;
             string updFileRName = UpdateXmlFile;
             //iterate all contacts
@@ -808,13 +817,18 @@ namespace IXREFEN.ALRAVIA
                     }
                     if ((childNodes != null) && (childNodes[0].Name == "Activity"))
                     {
-                        checkNodesForConflict(updateDoc, returnDoc, "Activity");
+                        hasActivities = true;
                     }
                 }
                 catch (Exception e)
                 {
                     log.Warn(e.Message);
                 }
+            }
+            //one pass over the appointments of all ghost contacts, after the loop: the nodes it adds to the update file would end the loop's enumeration
+            if (hasActivities)
+            {
+                checkNodesForConflict(updateDoc, returnDoc, "Activity");
             }
             //update the update.xml file
             addNewNodes(updateDoc, returnDoc, elementName);
@@ -846,7 +860,7 @@ namespace IXREFEN.ALRAVIA
             }
             
             XmlDocument retDoc;
-            FileStream fs;
+            FileStream fs = null;
             try
             {
                 retDoc = new XmlDocument();
@@ -860,6 +874,10 @@ namespace IXREFEN.ALRAVIA
             catch (Exception e)
             {
                 log.Error("\tError update Outlook:" + e.Message);
+            }
+            if (fs != null)
+            {
+                fs.Close();
             }
             if (!isAppendFromHHMode)
             {
@@ -1130,6 +1148,7 @@ namespace IXREFEN.ALRAVIA
                 if (itemType.Equals(OlItemType.olContactItem))
                 {
                     hhc.AddinSettings.ContactsReceived = itemNodes.Count;
+                    hhc.AddinSettings.CalendarReceived = 0;
                     foreach (XmlNode contactNode in itemNodes)
                     {
                         // a ghost contact only carries appointments
@@ -1138,7 +1157,8 @@ namespace IXREFEN.ALRAVIA
                 }
                 if (itemType.Equals(OlItemType.olAppointmentItem))
                 {
-                    hhc.AddinSettings.CalendarReceived = itemNodes.Count;
+                    // the appointments come in one ghost contact or more
+                    hhc.AddinSettings.CalendarReceived += itemNodes.Count;
                 }
                 if (itemType.Equals(OlItemType.olTaskItem))
                 {
@@ -1196,8 +1216,14 @@ namespace IXREFEN.ALRAVIA
             }
             XmlDocument updateDoc = new XmlDocument();
             FileStream fs = new FileStream(updFileRName, FileMode.Open, FileAccess.Read);
-            updateDoc.Load(fs);
-            fs.Close();
+            try
+            {
+                updateDoc.Load(fs);
+            }
+            finally
+            {
+                fs.Close();
+            }
             
             writeSplitXmlFiles(syncMode, "ContactCnt", "ContactInfo", updateDoc); 
 
@@ -1305,7 +1331,8 @@ namespace IXREFEN.ALRAVIA
                         {
                             flush = "False";
                         }
-                        tmpCount = Math.Min(dataPerLog, totalCount - dataPerLog * (fileLog - 1));
+                        // the items this chunk holds: up to dataPerLog of those not yet written
+                        tmpCount = Math.Min(dataPerLog, itemsList.Count - x);
                         log.Debug(String.Format("\t\tElements per log: {0}", tmpCount));
                         dt1 = DateTime.Now;
                         fileName = String.Format("{0}{1}.upl", UploadPath, dt1.ToString(splitDatestring));
@@ -1317,7 +1344,7 @@ namespace IXREFEN.ALRAVIA
                         xtwSplit = hhcXmlTextWriter(fileName);
                         writeUploadHeader(xtwSplit, flush);
 
-                        writeUploadCountsElement(xtwSplit, elementInfo, itemsList.Count);
+                        writeUploadCountsElement(xtwSplit, elementInfo, tmpCount);
                         next = false;
                     }
                     tmpItem = itemsList[x];
@@ -1346,6 +1373,10 @@ namespace IXREFEN.ALRAVIA
             finally
             {
                 tmpItem = null;
+                if (xtwSplit != null)
+                {
+                    xtwSplit.Close();
+                }
                 xtwSplit = null;
                 itemsList = null;
                 log.Debug(String.Format("\t/writeSplitXmlFiles: {0}", DateTime.Now.ToString(splitDatestring)));

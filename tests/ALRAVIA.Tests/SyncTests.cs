@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Xml;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
+using Mono.Data.Sqlite;
 using IXREFEN.ALRAVIA.Shared;
 using Xunit;
 
@@ -201,6 +202,30 @@ namespace IXREFEN.ALRAVIA.Tests
             Assert.Single(Uploads(before));
         }
 
+        [Fact]
+        public void SendAllDataOfMoreThanFiftyContactsSendsChunksThatEachCountTheirOwnTheFlushOneFirst()
+        {
+            m_host.Configure(User, "secret");
+            ContactItem[] added = Enumerable.Range(1, 55).Select(i => AddContact("Bulk" + i)).ToArray();
+            try
+            {
+                int before = m_host.Inbox(User).Length;
+
+                Assert.Null(m_host.RunSync(() => m_host.MenuButton(2).Execute()));
+
+                XmlDocument[] chunks = Uploads(before).Skip(1).ToArray();   // after the config
+                Assert.Equal(new[] { "True", "False" }, chunks.Select(c => c.DocumentElement["Flush"].InnerText));
+                foreach (XmlDocument chunk in chunks)
+                {
+                    Assert.Equal(chunk.SelectNodes("/hhosync/ContactInfo").Count.ToString(), chunk.DocumentElement["ContactCnt"].InnerText);
+                }
+            }
+            finally
+            {
+                foreach (ContactItem contact in added) contact.Delete();
+            }
+        }
+
         #endregion
 
         #region rules and error paths
@@ -266,6 +291,50 @@ namespace IXREFEN.ALRAVIA.Tests
 
             string id = Assert.Single(Uploads(before)).SelectSingleNode("/hhosync/ContactInfo[@BBID='N5101']/@ID").Value.Substring(1);
             Assert.Equal("555 0123", ((ContactItem)m_host.Outlook.Session.GetItemFromID(id)).Business2TelephoneNumber);
+        }
+
+        [Fact]
+        public void AppointmentsInSeveralGhostContactsAreCountedAndTheContactsAfterThemStillCheckedForConflicts()
+        {
+            AddinSettings settings = m_host.Configure(User, "secret");
+            ContactItem both = AddContact("EditedOnBoth");
+            Assert.Null(m_host.RunSync(() => m_host.MenuButton(1).Execute()));
+
+            // edited here after an older edit on the handheld: Outlook's edit wins
+            both.JobTitle = "Buyer";
+            both.Save();
+            PutReturn("ghosts-first.xml", "<ContactCnt>3</ContactCnt>"
+                + "<ContactInfo ID=\"" + Ghost + "\"><Activity BBID=\"N8001\" StartTime=\"2026-12-21T117-0-0-000\" DurationMins=\"30\" Timeless=\"False\"><Regarding>First</Regarding></Activity></ContactInfo>"
+                + "<ContactInfo ID=\"" + Ghost + "\"><Activity BBID=\"N8002\" StartTime=\"2026-12-22T117-0-0-000\" DurationMins=\"30\" Timeless=\"False\"><Regarding>Second</Regarding></Activity></ContactInfo>"
+                + "<ContactInfo ID=\"M" + both.EntryID + "\" ETime=\"2020-1-1T112-0-0-000\"><FirstName>EditedOnBoth</FirstName><LastName>Test</LastName><Company>Old Co</Company></ContactInfo>");
+            int before = m_host.Inbox(User).Length;
+
+            Assert.Null(m_host.RunSync(() => m_host.MenuButton(1).Execute()));
+
+            Assert.Equal(new[] { "N8001", "N8002" }, Ids(Assert.Single(Uploads(before)), "//Activity/@BBID"));
+            Assert.Equal(2, settings.CalendarReceived);
+            Assert.NotEqual("Old Co", both.CompanyName);
+        }
+
+        [Fact]
+        public void AnItemWhoseSyncLogUpdateFailsFailsTheSyncInsteadOfBeingDeletedOnTheHandheld()
+        {
+            AddinSettings settings = m_host.Configure(User, "secret");
+            Assert.Null(m_host.RunSync(() => m_host.MenuButton(1).Execute()));
+            // the database refuses to update one item's row
+            using (SqliteConnection db = new SqliteConnection("Data Source=" + Connect.HHCSyncLogPath.Replace('\\', Path.DirectorySeparatorChar)))
+            {
+                db.Open();
+                new SqliteCommand("CREATE TRIGGER fail BEFORE UPDATE ON SyncLog WHEN NEW.UpdateType <> 'D' AND OLD.EntryID = '00000000C0A1000000000001'"
+                    + " BEGIN SELECT RAISE(ABORT, 'disk I/O error'); END", db).ExecuteNonQuery();
+            }
+            int before = m_host.Inbox(User).Length;
+
+            string error = m_host.RunSync(() => m_host.MenuButton(1).Execute());
+
+            Assert.Contains("Updating SyncLog failed", error);
+            Assert.Equal(m_host.Addin.getResourceString("msg.sync.status.failed"), settings.SyncStatus);
+            Assert.Empty(Uploads(before));
         }
 
         [Fact]
