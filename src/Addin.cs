@@ -335,10 +335,14 @@ namespace IXREFEN.ALRAVIA
 
             // Sync already in process - abort
 
-			if (IsSyncInProcess)
+			lock (padlock)
 			{
-                log.Warn(string.Format("Attempting sync in mode:{0}. Sync already in process - abort", syncMode));
-				return;
+				if (IsSyncInProcess)
+				{
+	                log.Warn(string.Format("Attempting sync in mode:{0}. Sync already in process - abort", syncMode));
+					return;
+				}
+				IsSyncInProcess = true;
 			}
 
 			string errorMessage = null;
@@ -347,8 +351,6 @@ namespace IXREFEN.ALRAVIA
 
             DataFilter filter = null;
             DataFilterConfig filterConfig = null;
-
-			IsSyncInProcess = true;
 
 			try
 			{
@@ -400,8 +402,14 @@ namespace IXREFEN.ALRAVIA
                         // Now scan the file for ContactInfo nodes that indicate that we should get another file
                         xmlReturnFile = new XmlDocument();
                         xmlStreamReturnFile = new System.IO.FileStream(downloadFilePath + j.ToString() + ".xml", System.IO.FileMode.Open);
-                        xmlReturnFile.Load(xmlStreamReturnFile);
-                        xmlStreamReturnFile.Close();
+                        try
+                        {
+                            xmlReturnFile.Load(xmlStreamReturnFile);
+                        }
+                        finally
+                        {
+                            xmlStreamReturnFile.Close();
+                        }
 
                         // Are there any more file to retrieve?
                         xmlContactInfoList = xmlReturnFile.GetElementsByTagName("ContactInfo");
@@ -499,7 +507,8 @@ namespace IXREFEN.ALRAVIA
 					Util.MessageBox(errorMessage, MessageBoxIcon.Error);
 				}
 
-				if (this.AddinSettings.SyncON)
+				// an open settings dialog has paused the timer and resumes it when it closes
+				if (this.AddinSettings.SyncON && !SettingsFormOpen)
 				{
 					this.SyncTimer.startSyncTimer();
 				}

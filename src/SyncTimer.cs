@@ -17,6 +17,8 @@ namespace IXREFEN.ALRAVIA
 		private static readonly ILog log = Connect.logAddin;
 		private Timer syncTimer;
 		private Addin hhc;
+		// set by stopSyncTimer, so that a running timer sync does not re-enable the timer
+		private bool m_isStopped = true;
 
 		public SyncTimer()
 		{
@@ -35,13 +37,21 @@ namespace IXREFEN.ALRAVIA
 
 		public void startSyncTimer()
 		{
-			syncTimer.Start();
+			lock (this)
+			{
+				m_isStopped = false;
+				syncTimer.Start();
+			}
 			log.Debug("\tTimer started ");
 		}
 
 		public void stopSyncTimer()
 		{
-			syncTimer.Stop();
+			lock (this)
+			{
+				m_isStopped = true;
+				syncTimer.Stop();
+			}
 			log.Debug("\tTimer stopped ");
 		}
 
@@ -67,7 +77,11 @@ namespace IXREFEN.ALRAVIA
 					}
 					finally
 					{
-						syncTimer.Enabled = true;
+						lock (this)
+						{
+							if (!m_isStopped)
+								syncTimer.Enabled = true;
+						}
 					}
 				}
 				else
