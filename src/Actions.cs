@@ -32,6 +32,7 @@ namespace IXREFEN.ALRAVIA {
         /// <param name="controller"></param>
         public static AddinSettings SettingsFormShow(WizardController controller)
         {
+            SyncTimer timer = null;
             try
             {
                 if (isSettingsFormOpen(false))
@@ -40,13 +41,14 @@ namespace IXREFEN.ALRAVIA {
                 hhc.SettingsFormOpen = true;
 
                 // Pause Timer
-                SyncTimer timer = hhc.SyncTimer;
+                timer = hhc.SyncTimer;
                 timer.stopSyncTimer();
 
 
                 frm = new SettingsForm();
                 frm.InitializeWizard(controller);
                 DialogResult result = frm.ShowDialog();
+                frm.Dispose();
                 if (result != DialogResult.OK)
                 {
                     if (hhc.AddinSettings.SyncON)
@@ -71,6 +73,9 @@ namespace IXREFEN.ALRAVIA {
             {
                 Connect.logAddin.Error("PluginSettingsForm: " + e.Message);
                 GlobalUtils.Message("Error loading Settings form: " + e.Message);
+                // Resume Timer
+                if (timer != null && hhc.AddinSettings.SyncON)
+                    timer.startSyncTimer();
                 hhc.SettingsFormOpen = false;
                 return null;
             }
@@ -184,6 +189,7 @@ namespace IXREFEN.ALRAVIA {
         {
             AboutForm about = new AboutForm();
             about.ShowDialog();
+            about.Dispose();
         }
 
         /// <summary>

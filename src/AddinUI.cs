@@ -420,7 +420,7 @@ namespace IXREFEN.ALRAVIA
 
                             // Convert the mask into a stdole.IPictureDisp object, which is what the Mask property expects.
                             System.Drawing.Image image =
-                                    (System.Drawing.Image)rm.GetObject("HHCSettingsMask");
+                                    (System.Drawing.Image)rm.GetObject(maskName);
 
                             btn.Mask = HHCImageToPictureConverter.Convert(image);
                         }

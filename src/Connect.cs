@@ -223,6 +223,8 @@ namespace IXREFEN.ALRAVIA
                     logAddin.Warn("Failed to locate Shell Folders key from registry! Path is:" + installDir);
                 }
                 rk = null;
+                if (sk1 != null)
+                    sk1.Close();
                 sk1 = null;
             }
             
@@ -320,7 +322,8 @@ namespace IXREFEN.ALRAVIA
             catch (System.Exception ex)
             {
                 logAddin.Fatal(ex.Message);
-                String message = HHCAddin.getResourceString("error.dbsynclog.create");
+                // the add-in reference is set only after this check, so take the instance itself
+                String message = Addin.GetInstance().getResourceString("error.dbsynclog.create");
                 Util.MessageBox(message + ex.Message, MessageBoxIcon.Error);
                 return false;
             }
