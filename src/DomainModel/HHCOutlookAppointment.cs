@@ -89,15 +89,15 @@ namespace IXREFEN.ALRAVIA.DomainModel
 				values.Add("StartTime", convertToACTDateFormat(startTime));
 
 				int duration = AppointmentItem.Duration;
-				values.Add("DurationMins", Util.returnIfExists((object)duration));
+				values.Add("DurationMins", Util.returnIfExists(duration));
 
 				bool allDay = AppointmentItem.AllDayEvent;
-				values.Add("Timeless", Util.returnIfExists((object)allDay));
+				values.Add("Timeless", Util.returnIfExists(allDay));
 
 				values.Add("Type", "Meeting");
 
 				bool reminderSet = AppointmentItem.ReminderSet;
-				values.Add("AlarmOn", Util.returnIfExists((object)reminderSet));
+				values.Add("AlarmOn", Util.returnIfExists(reminderSet));
 
 				Outlook.OlSensitivity sensitivity = AppointmentItem.Sensitivity;
 				values.Add("Public", getSensitivityBool(sensitivity).ToString());
@@ -118,7 +118,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 				}
 
 				int leadTime = AppointmentItem.ReminderMinutesBeforeStart;
-				values.Add("LeadTimeMins", Util.returnIfExists((object)leadTime));
+				values.Add("LeadTimeMins", Util.returnIfExists(leadTime));
 
 				string subject = AppointmentItem.Subject;
 				if (subject != null)
