@@ -107,7 +107,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 				if (body != null)
 				{
 					string details = Util.returnIfExists(body);
-					if (details.Length <= 1000)
+					if (details.Length <= Constants.MAX_FIELD_LENGTH)
 					{
 						values.Add("Details", details);
 					}
