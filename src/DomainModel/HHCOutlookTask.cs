@@ -482,7 +482,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 				fieldValue = fVal["PercentComplete"];
 				if(fieldValue != null) 
 				{
-					this.TaskItem.PercentComplete = (int) Convert.ToInt16(fieldValue);
+					this.TaskItem.PercentComplete = Convert.ToInt16(fieldValue);
 				}
 			}
 			catch(System.Exception ex)
