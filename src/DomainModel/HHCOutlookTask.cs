@@ -217,12 +217,8 @@ namespace IXREFEN.ALRAVIA.DomainModel
 					// EndTime
 					if (rm.RecurrencePattern.NoEndDate) // If there's no end date, let the Enddate be the end date of the last occurrence.
 					{
-						int END_YEAR = rm.EndDate.Year;
-						int END_MONTH = rm.EndDate.Month;
-						int END_DAY = rm.EndDate.Day;
-						int END_HOUR = TaskItem.StartDate.Hour;
-						int END_MINUTE = TaskItem.StartDate.Minute;
-						DateTime endDate = new DateTime(END_YEAR, END_MONTH, END_DAY, END_HOUR, END_MINUTE, 0);
+						DateTime endDate = new DateTime(rm.EndDate.Year, rm.EndDate.Month, rm.EndDate.Day,
+							TaskItem.StartDate.Hour, TaskItem.StartDate.Minute, 0);
 						
 						ht.Add("EndTime", convertToACTDateFormat(endDate)); 
 					}
