@@ -98,7 +98,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 				else if (recurrencePattern.RecurrenceType.Equals(OlRecurrenceType.olRecursYearNth))
 				{ //Custom: "nth DOW of MMMM"
 					m_recurring = "Monthly";
-					m_frequency = olYearlyFreq.ToString();
+					m_frequency = olYearlyFreq;
 					if (interval > 0)
 					{
 						m_frequency = recurrencePattern.Interval.ToString();
