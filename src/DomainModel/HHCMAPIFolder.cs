@@ -74,7 +74,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
                 try
                 {
                     // init first level and get 
-                    m_MAPIFolder = HHCAddin.OutlookNameSpace.Folders[(object)strFoldersName[0]];
+                    m_MAPIFolder = HHCAddin.OutlookNameSpace.Folders[strFoldersName[0]];
 
                     // For '/Postfach/Posteingang' the names are ["Postfach","Posteingang"]: the
                     // first picks the top-level folder and the loop runs once, with i=1. A name
@@ -88,7 +88,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
                             // Each step replaces the field with the child and releases the parent,
                             // so only the deepest folder reached stays referenced.
                             MAPIFolder parentFolder = m_MAPIFolder;
-                            m_MAPIFolder = m_MAPIFolder.Folders[(object)strFoldersName[i]];
+                            m_MAPIFolder = m_MAPIFolder.Folders[strFoldersName[i]];
                             IXREFEN.ALRAVIA.Shared.Util.disposeCOMObject(parentFolder);
                         }
                         
@@ -171,7 +171,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
                 for (int j = 1; j <= rootFolder.MAPIFolder.Folders.Count; j++)
                 {
                     newSubFolder = new HHCMAPIFolder();
-                    newSubFolder.MAPIFolder = rootFolder.MAPIFolder.Folders[(object)j];
+                    newSubFolder.MAPIFolder = rootFolder.MAPIFolder.Folders[j];
                     getHHOSubFoldersList(newSubFolder, olMessageClass, foldersList);
                 }
             }
