@@ -734,7 +734,7 @@ namespace IXREFEN.ALRAVIA.DomainModel
 
 		 override public Outlook.OlItemType ItemType
 		 {
-		  get { return Microsoft.Office.Interop.Outlook.OlItemType .olContactItem; }
+		  get { return Outlook.OlItemType.olContactItem; }
 		 }
 
 		 public bool IsSyncable
