@@ -79,9 +79,9 @@ namespace IXREFEN.ALRAVIA {
                 
                 // set filter
                 this.MAPIColumns = new object[] { 
-                    0x0FFF0102,    // ID for entryID
-                    0x66700102,    // ID for long-term entryID
-                    0x30080040     // ID for last modification time
+                    Constants.PR_ENTRYID,    // ID for entryID
+                    Constants.PR_LONGTERM_ENTRYID_FROM_TABLE,    // ID for long-term entryID
+                    Constants.PR_LAST_MODIFICATION_TIME     // ID for last modification time
                 };
 
                 this.isLogDebug = log.IsDebugEnabled;
@@ -122,8 +122,8 @@ namespace IXREFEN.ALRAVIA {
                             ocContact = new HHCOutlookContact((Outlook.ContactItem)hhcMFolder.MAPIFolder.Items[1]);
                             nbKeywords = ocContact.SafeContact.GetIDsFromNames("{00020329-0000-0000-C000-000000000046}", "Keywords") + 0x101E;
                             columns = new object[] { 
-                                0x0FFF0102,     // ID for entryID
-                                0x66700102,     // ID for long-term entryID
+                                Constants.PR_ENTRYID,     // ID for entryID
+                                Constants.PR_LONGTERM_ENTRYID_FROM_TABLE,     // ID for long-term entryID
                                 nbKeywords      // ID for categories
                             };
                         }
