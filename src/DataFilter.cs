@@ -301,7 +301,7 @@ namespace IXREFEN.ALRAVIA {
                                     if (entryID.Equals("")) {
                                         entryID = DataFilterConfig.getEntryIDFromMAPI(arrRow[0]);
                                     }
-                                    DateTime createTime = (DateTime)arrRow[2];
+                                    DateTime modificationTime = (DateTime)arrRow[2];
                                    
                                     hhoOutlookItem = HHCOutlookItem.getHHOItem(entryID, syncFolderStoreID);
 
@@ -311,11 +311,11 @@ namespace IXREFEN.ALRAVIA {
 
                                     if (! isSyncAllData && hhoOutlookItem.ItemType == Outlook.OlItemType.olContactItem) {
                                         if (((HHCOutlookContact)hhoOutlookItem).IsSyncable) {
-                                            updateFilterResult(hhoOutlookItem, createTime, lastTimeSyncUTC, hhoOLFolder);
+                                            updateFilterResult(hhoOutlookItem, modificationTime, lastTimeSyncUTC, hhoOLFolder);
                                         }
                                     } else {
                                         // add to datafilter results
-                                        updateFilterResult(hhoOutlookItem, createTime, lastTimeSyncUTC, hhoOLFolder);
+                                        updateFilterResult(hhoOutlookItem, modificationTime, lastTimeSyncUTC, hhoOLFolder);
                                     }
 
                                     if (syncMode == Shared.SyncMode.reviewData) {
