@@ -306,7 +306,7 @@ namespace IXREFEN.ALRAVIA {
                                     hhoOutlookItem = HHCOutlookItem.getHHOItem(entryID, syncFolderStoreID);
 
                                     if (hhoOutlookItem.ItemType == Outlook.OlItemType.olAppointmentItem) {
-                                        int recexceptiont = HHCOutlookAppointment.RecExceptions.Count;
+                                        int recExceptionsCount = HHCOutlookAppointment.RecExceptions.Count;
                                     }
 
                                     if (! isSyncAllData && hhoOutlookItem.ItemType == Outlook.OlItemType.olContactItem) {
