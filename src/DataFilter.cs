@@ -266,9 +266,8 @@ namespace IXREFEN.ALRAVIA {
                                 log.Debug(String.Format("\tFolder: {0} - items:{1}", hhoOLFolder.MAPIFolder.Name, hhoOLFolder.MAPIFolder.Items.Count));
                             }
                             if (hhoOLFolder.MAPIFolder.DefaultMessageClass.Equals("IPM.Appointment")) {
-                                bool itemincrecurr = true;
                                 hhoOLFolder.MAPIFolder.Items.Sort("Start", false);
-                                hhoOLFolder.MAPIFolder.Items.IncludeRecurrences = itemincrecurr;
+                                hhoOLFolder.MAPIFolder.Items.IncludeRecurrences = true;
                                 log.Debug("mf.MAPIFolder.Items.IncludeRecurrences: " + hhoOLFolder.MAPIFolder.Items.IncludeRecurrences.ToString());
                             }
                             if (isLogDebug) {
