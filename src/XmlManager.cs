@@ -725,18 +725,18 @@ namespace IXREFEN.ALRAVIA
                         updNode = (XmlNode)updListEnum.Current;
                         attrCollection = updNode.Attributes;
                         updateEntryID = attrCollection[idName].Value;
-                        String updDataOLQua = updateEntryID.Substring(1);
-                        string rtrDataOLQ;
+                        String updEID = updateEntryID.Substring(1);
+                        string retEID;
                         if (returnEntryID != "")
                         {
-                            rtrDataOLQ = returnEntryID.Substring(1);
+                            retEID = returnEntryID.Substring(1);
                         }
                         else
                         {
-                            rtrDataOLQ = returnEntryID;
+                            retEID = returnEntryID;
                         }
-                        if (isLogDebug) log.Debug(String.Format("\tupEID: {0}; retEID: {1}", updDataOLQua, rtrDataOLQ));
-                        if (rdmUtils.CompareIDs(updDataOLQua, rtrDataOLQ))
+                        if (isLogDebug) log.Debug(String.Format("\tupEID: {0}; retEID: {1}", updEID, retEID));
+                        if (rdmUtils.CompareIDs(updEID, retEID))
                         {
                             if (isLogDebug) log.Debug("\tConflict found: ");
                             if (isLogDebug) log.Debug("\tupdateEntryID: " + updateEntryID);
@@ -750,7 +750,7 @@ namespace IXREFEN.ALRAVIA
                                 attUpdIDAM.Value = BBID;
 
                                 XmlAttribute attUpdID = updateDoc.CreateAttribute(idName);
-                                attUpdID.Value = returnEntryID.Substring(0, 1) + updDataOLQua;
+                                attUpdID.Value = returnEntryID.Substring(0, 1) + updEID;
                                 updNode.Attributes.Append(attUpdIDAM);
                                 updNode.Attributes.Append(attUpdID);
                                 isUpdated = true;
