@@ -746,12 +746,12 @@ namespace IXREFEN.ALRAVIA
                             if (attr != null)
                             {
                                 String BBID = tmpCollection["BBID"].Value;
-                                XmlAttribute attUpdIDAM = updateDoc.CreateAttribute("BBID");
-                                attUpdIDAM.Value = BBID;
+                                XmlAttribute attUpdBBID = updateDoc.CreateAttribute("BBID");
+                                attUpdBBID.Value = BBID;
 
                                 XmlAttribute attUpdID = updateDoc.CreateAttribute(idName);
                                 attUpdID.Value = returnEntryID.Substring(0, 1) + updEID;
-                                updNode.Attributes.Append(attUpdIDAM);
+                                updNode.Attributes.Append(attUpdBBID);
                                 updNode.Attributes.Append(attUpdID);
                                 isUpdated = true;
                                 if (isLogDebug) log.Debug("\tupdated updateNode ");
@@ -762,9 +762,9 @@ namespace IXREFEN.ALRAVIA
                                 string defaultEID = "U000000000000000000000000000000000000000000000001";
                                 if ((updateEntryID != defaultEID) && (returnEntryID != defaultEID))
                                 {
-                                    string strETimeR = "ETime";
-                                    XmlAttribute attrETimeU = attrCollection[strETimeR];
-                                    XmlAttribute attrETimeR = tmpCollection[strETimeR];
+                                    string eTimeName = "ETime";
+                                    XmlAttribute attrETimeU = attrCollection[eTimeName];
+                                    XmlAttribute attrETimeR = tmpCollection[eTimeName];
                                     string tmpETimeU = attrETimeU.Value;
                                     string tmpETimeR = attrETimeR.Value;
 
