@@ -701,8 +701,8 @@ namespace IXREFEN.ALRAVIA
             bool isUpdated = false;
             bool isUpdatedR = false;
             bool hasActivities = false;
-            string retFileRName = ReturnXmlFile;
-            string updFileRName = UpdateXmlFile;
+            string retFileName = ReturnXmlFile;
+            string updFileName = UpdateXmlFile;
             //iterate all contacts
             //return file
             while (retListEnum.MoveNext())
@@ -800,13 +800,13 @@ namespace IXREFEN.ALRAVIA
                     if (isUpdatedR)
                     {
                         returnDoc.PreserveWhitespace = true;
-                        returnDoc.Save(retFileRName);
+                        returnDoc.Save(retFileName);
                         isUpdatedR = false;
                     }
                     if (isUpdated) 
                     {
                         updateDoc.PreserveWhitespace = true;
-                        updateDoc.Save(updFileRName);
+                        updateDoc.Save(updFileName);
                         isUpdated = false;
                     }
 
@@ -1208,14 +1208,14 @@ namespace IXREFEN.ALRAVIA
         public void splitUpdateXmlFile(SyncMode syncMode)
         {
             if (isLogDebug) log.Debug("\tsplit UploadXmlFile ");
-            string updFileRName = UpdateXmlFile;
+            string updFileName = UpdateXmlFile;
             isXMLFlushed = false;
-            if (!File.Exists(updFileRName))
+            if (!File.Exists(updFileName))
             {
                 return;
             }
             XmlDocument updateDoc = new XmlDocument();
-            FileStream fs = new FileStream(updFileRName, FileMode.Open, FileAccess.Read);
+            FileStream fs = new FileStream(updFileName, FileMode.Open, FileAccess.Read);
             try
             {
                 updateDoc.Load(fs);
