@@ -1546,8 +1546,8 @@ namespace IXREFEN.ALRAVIA
                     log.Debug("\tEntryID: " + eid);
                     return eid;
                 }
-                int isBBIDED = eid.IndexOf("BBID");
-                if (isBBIDED >= 0)
+                int bbidIndex = eid.IndexOf("BBID");
+                if (bbidIndex >= 0)
                 {
                     log.Debug("\tEntryID is empty string ");
                     return "";
