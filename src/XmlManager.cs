@@ -1504,8 +1504,8 @@ namespace IXREFEN.ALRAVIA
             private string getParentBBID(string entryID)
             {
                 int idx = 0;
-                string seperator2 = "=";
-                idx = entryID.Trim().LastIndexOf(seperator2);
+                string separator = "=";
+                idx = entryID.Trim().LastIndexOf(separator);
 
                 if (idx < 0){
                     return "";
@@ -1522,8 +1522,8 @@ namespace IXREFEN.ALRAVIA
             public static string getOriginalDate(string entryID)
             {
                 int idx = 0;
-                string seperator2 = "=";
-                idx = entryID.Trim().LastIndexOf(seperator2);
+                string separator = "=";
+                idx = entryID.Trim().LastIndexOf(separator);
 
                 String origDate = entryID.Substring(idx+1);
                 if (idx > 0)
@@ -1539,8 +1539,8 @@ namespace IXREFEN.ALRAVIA
             public static string getEntryID(string eid)
             {
                 int idx=0;
-                string seperator2 = "=";
-                idx = eid.Trim().LastIndexOf(seperator2);
+                string separator = "=";
+                idx = eid.Trim().LastIndexOf(separator);
                 
                 if (idx < 0){
                     log.Debug("\tEntryID: " + eid);
