@@ -1559,8 +1559,7 @@ namespace IXREFEN.ALRAVIA
 
             public String getNewItemsID()
             {
-                String retValue = this.EntryID;
-                return retValue;
+                return this.EntryID;
             }
 
             public void setException(String storeID)
