@@ -599,12 +599,12 @@ namespace IXREFEN.ALRAVIA
                         if (isLogDebug) log.Debug(String.Format("\tadd New Node : {0}", fromID));
                         //create contact or calendar node
                         newNode = updateDoc.CreateElement(elementName);
-                        XmlAttribute at1 = updateDoc.CreateAttribute("ID");
-                        XmlAttribute at2 = updateDoc.CreateAttribute("BBID");
-                        at1.Value = toID;
-                        at2.Value = fromID;
-                        newNode.Attributes.Append(at1);
-                        newNode.Attributes.Append(at2);
+                        XmlAttribute attID = updateDoc.CreateAttribute("ID");
+                        XmlAttribute attBBID = updateDoc.CreateAttribute("BBID");
+                        attID.Value = toID;
+                        attBBID.Value = fromID;
+                        newNode.Attributes.Append(attID);
+                        newNode.Attributes.Append(attBBID);
 
                         XmlNode root = updateDoc.DocumentElement;                        
                         
