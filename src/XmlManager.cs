@@ -616,8 +616,8 @@ namespace IXREFEN.ALRAVIA
                             {
                                 for (int il = 0; il < tmpList.Count; il++)
                                 {
-                                    XmlNode tmpNodeT = tmpList[il];
-                                    tmpNodeT.AppendChild(newNode);
+                                    XmlNode contactNode = tmpList[il];
+                                    contactNode.AppendChild(newNode);
                                 }
                             }
                         }
