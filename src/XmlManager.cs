@@ -1293,7 +1293,7 @@ namespace IXREFEN.ALRAVIA
             string splitDatestring = "ddMMyy_HHmmssffff";
             log.Debug(String.Format("\twriteSplitXmlFiles: {0}:{1}", 
                 elementInfo, DateTime.Now.ToString(splitDatestring)));
-            int dataPerLog = 50;
+            int dataPerLog = Constants.MAX_SyncItemsPerFile;
             int fileLog=1;
             XmlNodeList itemsList;
             XmlTextWriter xtwSplit = null;
