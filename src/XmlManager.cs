@@ -234,8 +234,7 @@ namespace IXREFEN.ALRAVIA
                 HHCDataFilterItem hhco;
                 for (int i = 0; i < nItems; i++)
                 {
-                    object anItem = syncItemsList[i];
-                    hhco = (HHCDataFilterItem)anItem;
+                    hhco = (HHCDataFilterItem)syncItemsList[i];
                     writeUploadElements(xtw, elementName, hhco.itemProperties, false);
                 }
                 hhco = null;
@@ -252,11 +251,9 @@ namespace IXREFEN.ALRAVIA
             HHCDataFilterItem hhco;
             ArrayList tmpAppList = new ArrayList();
             ArrayList bigList = new ArrayList();
-            object anItem =null;
             for (int i = 0; i < syncItemsList.Count; i++)
             {
-                anItem = syncItemsList[i];
-                hhco = (HHCDataFilterItem)anItem;
+                hhco = (HHCDataFilterItem)syncItemsList[i];
                 if (tmpAppList.Count <= 50)
                 {
                     tmpAppList.Add(hhco);
