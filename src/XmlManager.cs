@@ -155,8 +155,7 @@ namespace IXREFEN.ALRAVIA
                     // Write contacts
                     writeUploadXmlFile(xtw, "ContactInfo", allFilterResult.ContactsList);
                     // Write appointments
-                    ArrayList appointments = new ArrayList();
-                    appointments = allFilterResult.AppointmentsList;
+                    ArrayList appointments = allFilterResult.AppointmentsList;
                     appNumber = allFilterResult.AppointmentsList.Count;
                     writeUploadAppXmlFile(xtw, "Activity", ref appointments);
 
