@@ -456,10 +456,10 @@ namespace IXREFEN.ALRAVIA
                     request.ContentType = "application/x-www-form-urlencoded; charset=utf-8";
                     request.Accept = "*/*";
 
-                    Stream respStream = request.GetRequestStream();
-                    respStream.Write(bytePostData, 0, bytePostData.Length);
-                    respStream.Flush();
-                    respStream.Close();
+                    Stream reqStream = request.GetRequestStream();
+                    reqStream.Write(bytePostData, 0, bytePostData.Length);
+                    reqStream.Flush();
+                    reqStream.Close();
                     log.Debug(String.Format("\tRequestWrapper - sent at:{0}", DateTime.Now.ToLongTimeString()));
 
                     response = (HttpWebResponse)request.GetResponse();
