@@ -373,16 +373,16 @@ namespace IXREFEN.ALRAVIA
                     throw new IXREFEN.ALRAVIA.Shared.ForbiddenException(msg);
                 }
 
-                string redirectedmessage = string.Format(hho.getResourceString("http.connection.failed"),
+                string failedMessage = string.Format(hho.getResourceString("http.connection.failed"),
                         userName, we.Message);
-                throw new HHCCommunicationException(redirectedmessage); 
+                throw new HHCCommunicationException(failedMessage); 
             }
             catch (Exception e)
             {
-                string installMessage = string.Format(hho.getResourceString("http.connection.failed"),
+                string failedMessage = string.Format(hho.getResourceString("http.connection.failed"),
                     userName, e.Message); 
                 log.Debug("HHCHttpManager:HttpPostRequest: " + e.Message);
-                throw new HHCCommunicationException(installMessage);
+                throw new HHCCommunicationException(failedMessage);
             }
             finally
             {
