@@ -24,7 +24,7 @@ using System.Runtime.InteropServices.ComTypes;
 
 namespace IXREFEN.ALRAVIA
 {
-    // Take the opportunity to simpliVer_PLATFORM_WIN32_WINDOWS the behavior of the Singleton pattern in the .Net environment
+    // Take the opportunity to simplify the behavior of the Singleton pattern in the .Net environment
     // with the unique characteristics of C#
     public class Addin
     {
