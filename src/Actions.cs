@@ -164,14 +164,14 @@ namespace IXREFEN.ALRAVIA {
         /// <param name="action">A value indicating if the custom action should be canceled.</param>
         public static void HHCMenuPreferencesClicked(CommandBarButton cmb, ref bool action)
         {
-            PreferencesForm bs = new PreferencesForm(hhc.AddinSettings);
-            if(bs.ShowDialog() == DialogResult.OK)
+            PreferencesForm preferencesForm = new PreferencesForm(hhc.AddinSettings);
+            if(preferencesForm.ShowDialog() == DialogResult.OK)
             {
                 
                 hhc.OnConfigurationUpdated(new ControllerDataUpdatedArgs("Preferences"));
                 
             }
-            bs.Dispose();
+            preferencesForm.Dispose();
         }
 
         /// <summary>
