@@ -70,10 +70,10 @@ namespace IXREFEN.ALRAVIA {
                 log.Debug(String.Format("Explorer close - count:{0}", hhc.OutlookApplication.Explorers.Count));
 
                 if (hhc.IsSyncInProcess) {
-                    WinUI.Forms.SyncInProcessForm frmWentWrong = new WinUI.Forms.SyncInProcessForm();
-                    frmWentWrong.ShowDialog();
-                    frmWentWrong.Dispose();
-                    frmWentWrong = null;
+                    WinUI.Forms.SyncInProcessForm frmSyncInProcess = new WinUI.Forms.SyncInProcessForm();
+                    frmSyncInProcess.ShowDialog();
+                    frmSyncInProcess.Dispose();
+                    frmSyncInProcess = null;
                 }
 
                 // Shuts down only when no explorer is active and no inspector is open; closing the
