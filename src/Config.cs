@@ -167,21 +167,21 @@ namespace IXREFEN.ALRAVIA
             configData.ACTUserID = cfg.ACTUserID;
             configData.SyncSchedule = cfg.SyncSchedule;
 
-            HHCFieldInfo fInfo_BBOutlookClientId;
+            HHCFieldInfo fieldInfo;
 
             string doNotMap_Str = Connect.HHCAddin.getDoNotMapString();
 
             for (int i = 0; i < cfg.FieldsInfo.Count; i++)
             {
-                fInfo_BBOutlookClientId = (HHCFieldInfo)cfg.FieldsInfo[i];
+                fieldInfo = (HHCFieldInfo)cfg.FieldsInfo[i];
 
-                if (!fInfo_BBOutlookClientId.OutlookName.Equals(doNotMap_Str) && !fInfo_BBOutlookClientId.OutlookName.Equals("") && fInfo_BBOutlookClientId != null)
+                if (!fieldInfo.OutlookName.Equals(doNotMap_Str) && !fieldInfo.OutlookName.Equals("") && fieldInfo != null)
                 {
-                    configData.FieldsInfo.Add(fInfo_BBOutlookClientId);
+                    configData.FieldsInfo.Add(fieldInfo);
                 }
 
             }
-            fInfo_BBOutlookClientId = null;
+            fieldInfo = null;
 
             return configData;
         }
