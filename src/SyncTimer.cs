@@ -123,8 +123,8 @@ namespace IXREFEN.ALRAVIA
 				scheduleInterval = hhc.AddinSettings.ConfigData.SyncSchedule.Weekend;
 			}
 
-			System.TimeSpan diff1 = currentTime - lastSync;    // difference between current time and last sync
-			if (scheduleInterval > 0 && diff1.TotalMinutes >= scheduleInterval) 
+			System.TimeSpan sinceLastSync = currentTime - lastSync;    // difference between current time and last sync
+			if (scheduleInterval > 0 && sinceLastSync.TotalMinutes >= scheduleInterval) 
 			{
 				isScheduled = true;
 			}
