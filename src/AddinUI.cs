@@ -62,7 +62,7 @@ namespace IXREFEN.ALRAVIA
         /// </summary>
         private static void AddHHOMenu(Microsoft.Office.Interop.Outlook.Explorer currentExplorer)
         {
-			cmdbarHHC = (Microsoft.Office.Core.CommandBar)currentExplorer.CommandBars.Add(
+			cmdbarHHC = currentExplorer.CommandBars.Add(
                 hho.getResourceString("hho.menu.name"),
                 Microsoft.Office.Core.MsoBarPosition.msoBarTop,
                 System.Type.Missing, true);
