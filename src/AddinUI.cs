@@ -389,7 +389,7 @@ namespace IXREFEN.ALRAVIA
 	            int outlookVersion = Util.getOutlookVersion(
                     hho.OutlookApplication.Version);
                 
-                if (outlookVersion <= 9)
+                if (outlookVersion <= Constants.OL2000Version)
                 {
                     // do nothing. No images
                 }
