@@ -634,8 +634,8 @@ namespace IXREFEN.ALRAVIA
                 int currentMode = Util.checkSyncSchedule(DateTime.Now);
                 int minutes;
 
-                if (currentMode == 0) { minutes = this.AddinSettings.ConfigData.SyncSchedule.WeekdayMorn; }
-                else if (currentMode == 1) { minutes = this.AddinSettings.ConfigData.SyncSchedule.WeekdayEve; }
+                if (currentMode == (int)SyncSchedule.WeekdayDay) { minutes = this.AddinSettings.ConfigData.SyncSchedule.WeekdayMorn; }
+                else if (currentMode == (int)SyncSchedule.WeekdayNight) { minutes = this.AddinSettings.ConfigData.SyncSchedule.WeekdayEve; }
                 else { minutes = this.AddinSettings.ConfigData.SyncSchedule.Weekend; } 
 
 				// only define if sync is active, run these lines outside the timer

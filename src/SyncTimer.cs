@@ -110,11 +110,11 @@ namespace IXREFEN.ALRAVIA
 			DateTime lastSync = hhc.AddinSettings.LastTimeSync;
 
 			int scheduleInterval;
-			if (currentSchedule == 0) 
+			if (currentSchedule == (int)SyncSchedule.WeekdayDay) 
 			{
 				scheduleInterval = hhc.AddinSettings.ConfigData.SyncSchedule.WeekdayMorn;
 			} 
-			else if (currentSchedule == 1) 
+			else if (currentSchedule == (int)SyncSchedule.WeekdayNight) 
 			{
 				scheduleInterval = hhc.AddinSettings.ConfigData.SyncSchedule.WeekdayEve;
 			} 
