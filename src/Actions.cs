@@ -108,8 +108,7 @@ namespace IXREFEN.ALRAVIA {
 
         public static DTOWizardData CreateDTOData(AddinSettings settings)
         {
-            DTOWizardData data = DTOWizardDataFactory.GetDTOWizardData(settings);
-            return data;
+            return DTOWizardDataFactory.GetDTOWizardData(settings);
         }
 
         /// <summary>
@@ -297,11 +296,7 @@ namespace IXREFEN.ALRAVIA {
         /// </summary>
         public static bool isSettingsDataValid()
         {
-            bool valid = false;
-
-            valid = hhc.AddinSettings.SyncSettingsOK;
-
-            return valid;
+            return hhc.AddinSettings.SyncSettingsOK;
         }
 
 
