@@ -559,16 +559,12 @@ namespace IXREFEN.ALRAVIA
         #region Extensions
         private static string getSettingsIconName()
         {
-            string icon = "HHCSettings";
-
-            return icon;
+            return "HHCSettings";
         }
 
         private static string getSyncIconName()
         {
-            string icon = "HHCSync";
-
-            return icon;
+            return "HHCSync";
         }
 
         #endregion 
