@@ -905,8 +905,7 @@ namespace IXREFEN.ALRAVIA
         private string GetAddinVersion()
         {
             Assembly asm = Assembly.GetExecutingAssembly();
-            string asmVersion = asm.GetName().Version.ToString();
-            return asmVersion;
+            return asm.GetName().Version.ToString();
         }
 
         public string GetOutlookVersion()
