@@ -450,12 +450,12 @@ namespace IXREFEN.ALRAVIA
         /// </summary>
         public static Microsoft.Office.Core.CommandBarPopup findToolsMenu(Microsoft.Office.Interop.Outlook.Explorer currentExplorer)
         {
-            Microsoft.Office.Core.CommandBarPopup meDynamoo =
+            Microsoft.Office.Core.CommandBarPopup meTools =
                 (Microsoft.Office.Core.CommandBarPopup)
                 currentExplorer.CommandBars.FindControl(
                 System.Type.Missing,
                 30007, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
-            return meDynamoo;
+            return meTools;
         }
 
         /// <summary>
