@@ -1,8 +1,8 @@
 /*
  * What a DataFilter reads from Outlook: whether all contacts or only those in the sync category
  * go, whether private items go, and one HHCDataFilterConfigItem per sync folder, each with the
- * Items.Restrict string of its kind. The static builders make those strings in the one syntax
- * the Outlook stand-in evaluates: [Property] op value, ops = <> < > <= >=, joined by AND, OR,
+ * Items.Restrict string of its kind. The static builders make those strings in the Jet syntax
+ * of Items.Restrict: [Property] op value, ops = <> < > <= >=, joined by AND, OR,
  * NOT and parentheses; strings and dates in single quotes, dates as 'MM/dd/yyyy HH:mm' (local
  * time, invariant culture); True/False; bare integers. "" means no restriction. The helpers for
  * MAPI table cells turn a binary entry id into its hex text and a categories array into text.
