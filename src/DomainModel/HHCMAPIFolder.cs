@@ -314,23 +314,23 @@ namespace IXREFEN.ALRAVIA.DomainModel
        #endregion Implementation
         #endregion IDisposable Members
 
-        #region IEquatable<SearchFolder> Members
+        #region Equality Members
         /// <summary>
         /// Two different wrapper objects for the same Outlook folder compare equal when EntryID and
         /// StoreID both match. An argument that is not an HHCMAPIFolder fails the cast and yields
         /// false through the catch.
         /// </summary>
-        public override bool Equals(object searchFolder)
+        public override bool Equals(object folder)
         {
-            if (searchFolder == null)
+            if (folder == null)
             {
                 return false;
             }
             try
             {
-                HHCMAPIFolder compareToSearchFolder = (HHCMAPIFolder)searchFolder;
-                if (this.MAPIFolder.EntryID.Equals(compareToSearchFolder.MAPIFolder.EntryID)
-                    && this.StoreID.Equals(compareToSearchFolder.StoreID))
+                HHCMAPIFolder compareToFolder = (HHCMAPIFolder)folder;
+                if (this.MAPIFolder.EntryID.Equals(compareToFolder.MAPIFolder.EntryID)
+                    && this.StoreID.Equals(compareToFolder.StoreID))
                 {
                     return true;
                 }
