@@ -96,7 +96,7 @@ namespace IXREFEN.ALRAVIA.Controllers
         /// </summary>
         public void GotoPreviousState()
         {
-            m_state = m_navigator.GetPrevoiusState(m_state);
+            m_state = m_navigator.GetPreviousState(m_state);
         }
 
         /// <summary>

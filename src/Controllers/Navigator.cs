@@ -21,17 +21,14 @@ namespace IXREFEN.ALRAVIA.Controllers
 			return GetStateById(currentState.NextStateId);
 		}
 
-		public State GetPrevoiusState(State currentState)
+		public State GetPreviousState(State currentState)
 		{
 			return GetStateById(currentState.PreviousStateId);
 		}
 
 		public State GetStateByName(string stateName)
 		{
-			Object state = this.m_statesTable[stateName];
-			if (state != null)
-				return (State) state; 
-			return null;
+			return (State) this.m_statesTable[stateName];
 		}
 
 		public State GetStateById(int stateId)

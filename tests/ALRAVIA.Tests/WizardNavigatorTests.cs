@@ -30,8 +30,8 @@ namespace IXREFEN.ALRAVIA.Tests
             Assert.True(finish.IsLast);
             Assert.Null(navigator.GetNextState(finish));
 
-            Assert.Same(main, navigator.GetPrevoiusState(finish));
-            Assert.Null(navigator.GetPrevoiusState(first));
+            Assert.Same(main, navigator.GetPreviousState(finish));
+            Assert.Null(navigator.GetPreviousState(first));
         }
 
         [Fact]
