@@ -59,8 +59,7 @@ namespace IXREFEN.ALRAVIA.Controllers
 
         public AddinSettings GetNewSettings()
         {
-            DTOWizardData dtoWD = (DTOWizardData)Data;
-            return dtoWD.CurrentAddinSettings;
+            return ((DTOWizardData)Data).CurrentAddinSettings;
         }
     }
 }
