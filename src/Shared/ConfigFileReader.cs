@@ -97,16 +97,16 @@ namespace IXREFEN.ALRAVIA.Shared
 			{
 				elementsList = cfgFile.GetElementsByTagName (elementName);
 			
-				foreach (XmlNode  htmlNode in elementsList) 
+				foreach (XmlNode  xmlNode in elementsList) 
 				{
 					// The first element with this local name is turned into a dictionary by
 					// DictionarySectionHandler, which reads its add, remove and clear children; if
 					// none is found or parsing fails, null is returned.
-					if (htmlNode.LocalName  == elementName) 
+					if (xmlNode.LocalName  == elementName) 
 					{
 						handler = new System.Configuration.DictionarySectionHandler  ();
 						iDict =  (System.Collections.IDictionary)handler.Create 
-							(null, null, htmlNode);
+							(null, null, xmlNode);
 						return iDict;
 					}			
 				}

@@ -157,8 +157,7 @@ namespace IXREFEN.ALRAVIA.Shared
 				byte [] CipherBytes = memoryStream.ToArray ();
 				memoryStream.Close ();
 				cryptoStream.Close ();
-				string encText = Convert.ToBase64String(CipherBytes);
-				return encText;
+				return Convert.ToBase64String(CipherBytes);
 			} 
 			catch (Exception Exp) 
 			{
@@ -190,8 +189,7 @@ namespace IXREFEN.ALRAVIA.Shared
 				int DecryptedCount = cryptoStream.Read(PlainText, 0, PlainText.Length);
 				memoryStream.Close();
 				cryptoStream.Close();
-				string decryptedData = System.Text.Encoding.Unicode.GetString(PlainText, 0, DecryptedCount);
-				return decryptedData;			  
+				return System.Text.Encoding.Unicode.GetString(PlainText, 0, DecryptedCount);			  
 			}	
 			catch (Exception Exp) 
 			{

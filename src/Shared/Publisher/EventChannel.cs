@@ -65,11 +65,11 @@ namespace IXREFEN.ALRAVIA.Shared.Publisher
             for( int i = m_subscribersList.Count - 1; i >= 0; i-- )
             {
 
-                ISubscriber queryHandler = (ISubscriber)m_subscribersList[ i ];
+                ISubscriber subscriber = (ISubscriber)m_subscribersList[ i ];
 
-                if( queryHandler != null )
+                if( subscriber != null )
                 {
-                    queryHandler.EventRaise( newEvent );
+                    subscriber.EventRaise( newEvent );
                 }
             }
         }
