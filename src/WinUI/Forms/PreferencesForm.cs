@@ -338,7 +338,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 			this.cmbNightTime.Name = "cmbNightTime";
 			this.cmbNightTime.Size = new System.Drawing.Size(121, 21);
 			this.cmbNightTime.TabIndex = 4;
-			this.cmbNightTime.SelectedValueChanged += new System.EventHandler(this.OnNightTieme_SelectedValueChanged);
+			this.cmbNightTime.SelectedValueChanged += new System.EventHandler(this.OnNightTime_SelectedValueChanged);
 			// 
 			// cmbDayTime
 			// 
@@ -656,12 +656,10 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
                 cmbDayTime.DataSource = array;
                 cmbDayTime.DisplayMember = "Name";
                 cmbDayTime.ValueMember = "Minutes";
-                ArrayList array2 = (ArrayList)array.Clone();
-                cmbNightTime.DataSource = array2;
+                cmbNightTime.DataSource = array.Clone();
                 cmbNightTime.DisplayMember = "Name";
                 cmbNightTime.ValueMember = "Minutes";
-                ArrayList array3 = (ArrayList)array.Clone();
-                cmbWeekends.DataSource = array3;
+                cmbWeekends.DataSource = array.Clone();
                 cmbWeekends.DisplayMember = "Name";
                 cmbWeekends.ValueMember = "Minutes";
             }
@@ -711,7 +709,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
             EnableControls(true);
         }
 
-        private void OnNightTieme_SelectedValueChanged(object sender, EventArgs e)
+        private void OnNightTime_SelectedValueChanged(object sender, EventArgs e)
         {
             EnableControls(true);
         }

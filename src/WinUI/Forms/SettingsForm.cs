@@ -974,12 +974,12 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
         {
             try
             {
-                PreferencesForm bs = new PreferencesForm(hho.AddinSettings);
-                if (bs.ShowDialog() == DialogResult.OK)
+                PreferencesForm preferencesForm = new PreferencesForm(hho.AddinSettings);
+                if (preferencesForm.ShowDialog() == DialogResult.OK)
                 {
                     hho.OnConfigurationUpdated(new ControllerDataUpdatedArgs(Commands.SUBJECT_NAME_PREF));
                 }
-                bs.Dispose();
+                preferencesForm.Dispose();
             }
             catch (Exception ex)
             {
