@@ -136,7 +136,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
             InitializeComponent();
 
             // Next must not close the wizard and Cancel must not close it before its own handler
-            // asked (GAPS 4a): both buttons close the form only through DoFinish / DoCancel.
+            // asked: both buttons close the form only through DoFinish / DoCancel.
             this.btnOKNext.DialogResult = DialogResult.None;
             this.btnCancel.DialogResult = DialogResult.None;
 
