@@ -343,7 +343,7 @@ namespace IXREFEN.ALRAVIA.Shared
             for (int j = 1; j <= subFolders.Count; j++)
             {
                 HHCMAPIFolder subFolder = new HHCMAPIFolder();
-                subFolder.MAPIFolder = subFolders[(object)j];
+                subFolder.MAPIFolder = subFolders[j];
 
                 TreeNode subFolderNode = new TreeNode(subFolder.MAPIFolder.Name);
                 subFolderNode.Tag = subFolder;
