@@ -1255,7 +1255,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
             Outlook.Folders stores = hho.OutlookNameSpace.Folders;
             for (int i = 1; i <= stores.Count; i++)
             {
-                Outlook.MAPIFolder store = stores[(object)i];
+                Outlook.MAPIFolder store = stores[i];
                 names.Add(store.Name);
             }
             return (string[])names.ToArray(typeof(string));
@@ -1557,7 +1557,7 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
                     Outlook.Items items = contactsFolder.Items;
                     if (items.Count > 0)
                     {
-                        object item = items[(object)1];
+                        object item = items[1];
                         if (item is Outlook.ContactItem)
                         {
                             m_defaultContact = new HHCOutlookContact((Outlook.ContactItem)item);
