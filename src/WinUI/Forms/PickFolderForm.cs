@@ -157,9 +157,8 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
             // with the tree, the resolved warning text and the IsDataValid delegate.
             this.tvMAPIFolders.Tag = this.IsNodeSelected();
 
-            bool result = FormValidator.FieldIsValid(this.epDialogErrorProvider, 
-                                            this.tvMAPIFolders, errorMsgKey, ctrlValidator);				
-            return result;
+            return FormValidator.FieldIsValid(this.epDialogErrorProvider, 
+                                            this.tvMAPIFolders, errorMsgKey, ctrlValidator);
         }
 
         private bool IsNodeSelected()
