@@ -450,12 +450,10 @@ namespace IXREFEN.ALRAVIA
         /// </summary>
         public static Microsoft.Office.Core.CommandBarPopup findToolsMenu(Microsoft.Office.Interop.Outlook.Explorer currentExplorer)
         {
-            Microsoft.Office.Core.CommandBarPopup meTools =
-                (Microsoft.Office.Core.CommandBarPopup)
+            return (Microsoft.Office.Core.CommandBarPopup)
                 currentExplorer.CommandBars.FindControl(
                 System.Type.Missing,
                 30007, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
-            return meTools;
         }
 
         /// <summary>
@@ -463,13 +461,10 @@ namespace IXREFEN.ALRAVIA
         /// </summary>
         public static Microsoft.Office.Core.CommandBarPopup findHHOMenu(Microsoft.Office.Interop.Outlook.Explorer currentExplorer)
         {
-            Microsoft.Office.Core.CommandBarPopup meHHO =
-                (Microsoft.Office.Core.CommandBarPopup)
+            return (Microsoft.Office.Core.CommandBarPopup)
                 currentExplorer.CommandBars.FindControl(
                 System.Type.Missing,
                 1, "ALRAVIATag", System.Reflection.Missing.Value);
-
-            return meHHO;
         }
         #endregion
 
