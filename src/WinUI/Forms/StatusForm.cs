@@ -422,11 +422,11 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 			{
                 int scheduleIndex = IXREFEN.ALRAVIA.Shared.Util.checkSyncSchedule(DateTime.Now);
 
-                if (scheduleIndex == 0)
+                if (scheduleIndex == (int)SyncSchedule.WeekdayDay)
 				{
 					_ = this.addinSettings.ConfigData.SyncSchedule.WeekdayMorn;
 				}
-				else if (scheduleIndex == 1)
+				else if (scheduleIndex == (int)SyncSchedule.WeekdayNight)
 				{
 					_ = this.addinSettings.ConfigData.SyncSchedule.WeekdayEve;
 				}
