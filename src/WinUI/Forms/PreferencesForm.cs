@@ -578,9 +578,9 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
                 ( cmbWeekends.SelectedValue == null ) )
             {
                 //save all as defaults.
-                config.SyncSchedule.setWeekdayMorn( SetSyncIntervals( 0 ) );
-                config.SyncSchedule.setWeekdayEve( SetSyncIntervals( 1 ) );
-                config.SyncSchedule.setWeekend( SetSyncIntervals( 2 ) );
+                config.SyncSchedule.setWeekdayMorn( SetSyncIntervals( SyncSchedule.WeekdayDay ) );
+                config.SyncSchedule.setWeekdayEve( SetSyncIntervals( SyncSchedule.WeekdayNight ) );
+                config.SyncSchedule.setWeekend( SetSyncIntervals( SyncSchedule.Weekend ) );
             }
             else
             {
@@ -601,17 +601,17 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
             base.SaveFormData();
 		}
 
-        private int SetSyncIntervals( int interval )
+        private int SetSyncIntervals( SyncSchedule interval )
         {
             SortedList slist = m_hhoAddinSettings.SyncSchedulesList;
             string key = "";
 
-            if( interval == 0 )
+            if( interval == SyncSchedule.WeekdayDay )
             {
                 key = slist.GetKey( cmbDayTime.SelectedIndex ).ToString();
                 cmbDayTime.SelectedValue = key;
             }
-            else if( interval == 1 )
+            else if( interval == SyncSchedule.WeekdayNight )
             {
                 key = slist.GetKey( cmbNightTime.SelectedIndex ).ToString();
                 cmbNightTime.SelectedValue = key;
