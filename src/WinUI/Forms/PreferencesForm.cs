@@ -534,9 +534,9 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
                 proxySettingsForm.Dispose();
                 
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                GlobalUtils.Message(e1.Message, MessageBoxIcon.Exclamation);		
+                GlobalUtils.Message(ex.Message, MessageBoxIcon.Exclamation);		
             }
 		}
 
@@ -555,9 +555,9 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
                     p.Start();
                     p.Dispose();
                 }
-                catch (Exception exc1)
+                catch (Exception ex)
                 {
-                    Util.MessageBox(exc1.Message, MessageBoxIcon.Exclamation);
+                    Util.MessageBox(ex.Message, MessageBoxIcon.Exclamation);
                 }
             }
 		}	

@@ -263,9 +263,9 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
                                 addMAPICalendarToTable(oNextRow, storeID);
                                 cnt++;
                             }
-                            catch (System.Exception e1)
+                            catch (System.Exception itemEx)
                             {
-                                log.Warn("\tProcessing items: "+e1.Message);
+                                log.Warn("\tProcessing items: "+itemEx.Message);
                             }
                         }
                         log.Debug(string.Format("\t\t/MAPITable processing: {0}", MAPIFolder.FullFolderPath));
@@ -277,11 +277,11 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
                 Cursor.Current = Cursors.Default;
 
             }
-            catch (System.Exception e0)
+            catch (System.Exception ex)
             {
-                log.Warn(e0.Message);
+                log.Warn(ex.Message);
                 Cursor.Current = Cursors.Default;
-                Util.MessageBox("Loading the calendar failed. Error is:" + e0.Message, MessageBoxIcon.Error);
+                Util.MessageBox("Loading the calendar failed. Error is:" + ex.Message, MessageBoxIcon.Error);
             }
         }
 
@@ -353,9 +353,9 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
                                 addMAPITasksToTable(oNextRow, storeID);
                                 cnt++;
                             }
-                            catch (System.Exception e1)
+                            catch (System.Exception itemEx)
                             {
-                                log.Warn("\tProcessing items: "+ e1.Message);
+                                log.Warn("\tProcessing items: "+ itemEx.Message);
                             }
                         }
                         log.Debug(string.Format("\t\t/MAPITable processing: {0}" , MAPIFolder.FullFolderPath));
@@ -366,11 +366,11 @@ namespace IXREFEN.ALRAVIA.WinUI.Forms
 
                 Cursor.Current = Cursors.Default;
             }
-            catch (System.Exception e0)
+            catch (System.Exception ex)
             {
-                log.Warn(e0.Message);
+                log.Warn(ex.Message);
                 Cursor.Current = Cursors.Default;
-                Util.MessageBox("Loading the tasks failed. Error is:" + e0.Message, MessageBoxIcon.Error);
+                Util.MessageBox("Loading the tasks failed. Error is:" + ex.Message, MessageBoxIcon.Error);
             }
         }
 
