@@ -207,7 +207,7 @@ namespace IXREFEN.ALRAVIA.Shared
                     fileInfoArray.Add(fileInfo);
 				}
                
-				FileInfo fileInfo2;
+				FileInfo file;
 				DateTime dtCompareDate = DateTime.Now.AddDays(-1* MAX_DAYS);	// X days from now
 					
 				// Deletion only runs when more than 10 files match; then each file last written
@@ -217,21 +217,21 @@ namespace IXREFEN.ALRAVIA.Shared
 				{
 					for (int x = 0; x < fileInfoArray.Count; x++ ) 
 					{
-						fileInfo2 = (FileInfo)fileInfoArray[x];
-						if (fileInfo2 != null) 
+						file = (FileInfo)fileInfoArray[x];
+						if (file != null) 
 						{
-							if (fileInfo2.LastWriteTime.CompareTo (dtCompareDate) < 0) 
+							if (file.LastWriteTime.CompareTo (dtCompareDate) < 0) 
 							{
 								// A file that cannot be deleted is skipped and the loop goes on;
 								// errors reading the directory are swallowed by the outer catch.
 								try 
 								{
-									fileInfo2.Delete ();
+									file.Delete ();
 								} 
 								catch (Exception ex) 
 								{
 									String DEBUG = String.Format ("HHC: Can not deleted file {0}. Error is:{1}",
-										fileInfo2.Name, ex.Message);
+										file.Name, ex.Message);
 								}
 							}
 						}
