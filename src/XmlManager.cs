@@ -1294,7 +1294,7 @@ namespace IXREFEN.ALRAVIA
             XmlNodeList itemsList;
             XmlTextWriter xtwSplit = null;
             XmlNode tmpItem;
-            DateTime dt1;
+            DateTime now;
             string flush;
             string tmpCountStr;
             int totalCount, tmpCount, x;
@@ -1330,8 +1330,8 @@ namespace IXREFEN.ALRAVIA
                         // the items this chunk holds: up to dataPerLog of those not yet written
                         tmpCount = Math.Min(dataPerLog, itemsList.Count - x);
                         log.Debug(String.Format("\t\tElements per log: {0}", tmpCount));
-                        dt1 = DateTime.Now;
-                        fileName = String.Format("{0}{1}.upl", UploadPath, dt1.ToString(splitDatestring));
+                        now = DateTime.Now;
+                        fileName = String.Format("{0}{1}.upl", UploadPath, now.ToString(splitDatestring));
                         while (File.Exists(fileName))
                         {
                             fileName = String.Format("{0}{1}.upl", UploadPath, DateTime.Now.ToString(splitDatestring));
